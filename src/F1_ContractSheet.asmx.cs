@@ -96,7 +96,7 @@ namespace inPICountService
                 XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
                 xDoc.Descendants().Where(e => e.IsEmpty).Remove();
                 CResult result = ExecuteQuery(token, "IS_045", "SM", xDoc.ToString(), "");
-                if (result.retType != 0) { SendResult(result); }
+                SendResult(result);
             }
             catch (Exception ex) { SendError(int.MaxValue, ex.Message); }
         }

@@ -9,7 +9,6 @@ using Infinity.Shared.C.Globals;
 using Shared.Library;
 using Newtonsoft.Json;
 using System.Xml.Linq;
-using Shared.Entity.NonERP;
 using System.Web.SessionState;
 
 namespace inPICountService

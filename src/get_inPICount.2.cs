@@ -10,7 +10,6 @@ using Infinity.SM.S.Admin;
 using Shared.Library;
 using Shared.Entity;
 using Newtonsoft.Json;
-using Infinity.SM.Entity.Admin;
 using System.Data;
 using System.Data.SqlClient;
 using DevExpress.XtraReports.UI;
@@ -19,8 +18,6 @@ using Infinity.Shared.C.Globals;
 using System.Net.Mail;
 using System.Net;
 using System.Security;
-using DevExpress.Utils.Svg;
-using DevExpress.XtraPrinting;
 
 namespace inPICountService {
     public partial class get_inPICount : System.Web.Services.WebService
@@ -730,18 +727,14 @@ namespace inPICountService {
                 {
                     rt.retType = 101;
                     rt.retDesc = "Password Encryption failed!";
+                    SendResult(rt);
                     return;
                 }
 
                 string xmlCall = "<NewDataSet><BusinessObject><loginPassNew>" + SecurityElement.Escape(loginPassNewStr) + "</loginPassNew><EmpCode>" + SecurityElement.Escape(empCode) + "</EmpCode></BusinessObject></NewDataSet>";
                 rt = ExecuteStoredProc(token, "uspis_Update_LoginPass", "SM", xmlCall);
+                SendResult(rt);
 
-                if (rt.retType != 0)
-                {
-                    SendResult(rt);
-                    return;
-                }
-               
             }
             catch (Exception ex)
             {

@@ -30,8 +30,8 @@ namespace inPICountService
         private DataSet _ERPConfig = new DataSet();
         private JavaScriptSerializer resultJson = new JavaScriptSerializer();
 
-        string connetionString = "Data Source=192.168.1.23;Initial Catalog=InfinitySystem;User ID=sa;Password=YOUR_PASSWORD";
-        string connetionString1 = "Data Source=192.168.20.20;Initial Catalog=InfinitySystem;User ID=sa;Password=YOUR_PASSWORD";
+        string connetionString = System.Web.Configuration.WebConfigurationManager.ConnectionStrings["connetionString"].ConnectionString;
+        string connetionString1 = System.Web.Configuration.WebConfigurationManager.ConnectionStrings["connetionString1"].ConnectionString;
         /// Establish connection to the application server
 
         #region User Login

@@ -1,8 +1,6 @@
 using Infinity.Shared.C.Globals;
 using Infinity.SM.Entity;
 using Infinity.SM.S.Admin;
-using Infinity.SM.S.Admin.Session;
-using Infinity.SM.S.Setup;
 using Shared.Entity;
 using Shared.Library;
 using System;
@@ -294,7 +292,7 @@ namespace inPICountService
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
         public void getTsTimeSummaryWorkDay(string pName, string pPassword, string pMonth, string pYear)
         {
-            String pConnectionString = "Data Source=192.168.1.20;Initial Catalog=InfinitySystem;User ID=sa;Password=<password>";
+            String pConnectionString = WebConfigurationManager.ConnectionStrings["tsTimeSummaryWorkDay"].ConnectionString;
             connection = new SqlConnection(pConnectionString);
             try
             {
@@ -649,7 +647,7 @@ namespace inPICountService
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
         public string getMainMenu()
         {
-            String pConnectionString = "Data Source=192.168.1.29;Initial Catalog=InfinitySystem;User ID=sa;Password=<password>";
+            String pConnectionString = WebConfigurationManager.ConnectionStrings["MainMenu"].ConnectionString;
             connection = new SqlConnection(pConnectionString);
             try
             {
