@@ -9,12 +9,12 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 run=$root/.run
 rm -rf "$run" && mkdir -p "$run/mail" /tmp/inPICount/CasePics
 dotnet build "$root/src/inPICountService.csproj" -nologo -v q
-dotnet build "$root/stubs/SqlServer/SqlServer.csproj" -nologo -v q -o "$run/sqlserver"
+dotnet build "$root/stubs/SqlServer/SqlServer.csproj" -nologo -v q
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null; wait' EXIT
 trap 'exit 0' INT TERM
-SQLSTUB_DIR=$root/stubs/SqlServer dotnet "$run/sqlserver/SqlServer.dll" 14330 > "$run/sqlserver.log" 2>&1 & pids+=($!)
+dotnet "$root/stubs/SqlServer/bin/SqlServer.dll" 14330 > "$run/sqlserver.log" 2>&1 & pids+=($!)
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$run/mail" > "$run/smtp.log" 2>&1 & pids+=($!)
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$root/src" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 & pids+=($!)
 sed -e "s|@ROOT@|$root|g" -e "s|@RUN@|$run|g" "$root/scripts/nginx.conf" > "$run/nginx.conf"

@@ -172,6 +172,7 @@ sealed class Engine
 
     List<ResultSet> Query(string sql, Dictionary<string, object> prms)
     {
+        if (string.IsNullOrWhiteSpace(sql)) return new List<ResultSet>();   // e.g. a lone USE
         using var cmd = db.CreateCommand();
         cmd.CommandText = sql;
         if (prms != null)
