@@ -62,6 +62,16 @@ INSERT INTO hrAcceptFinger VALUES
   '10.0.0.12', '7A:79:19:08:B9:01', 'D', 'ADMIN', strftime('%Y.%m.%d 10:00:00', 'now', 'localtime', '-15 days'),
   'Ажлын ачаалал их');
 
+-- Requests with the employee's name and the type and status texts.
+CREATE VIEW hrAcceptFingerV AS
+SELECT a.AcceptFingerNo, a.EmpCode, e.EmpName AS EmpFullname, a.DepartmentID, e.DepartmentName, a.SheetDate, a.IsExcused,
+ CASE a.IsExcused WHEN 'O' THEN 'Илүү цаг' WHEN 'W' THEN 'Чөлөө' ELSE 'Хуруу нөхөх' END AS TypeName,
+ a.CheckIn, a.CheckInTime, a.CheckOut, a.CheckOutTime, a.Overtime, a.IsFullDay, a.IsWithWage, a.ReasonID, a.ReasonDescr,
+ a.RegUserID, a.RegDate, a.IPAddress, a.MACAddress, a.Status,
+ CASE a.Status WHEN 'Y' THEN 'Зөвшөөрсөн' WHEN 'D' THEN 'Татгалзсан' ELSE 'Хүлээгдэж буй' END AS StatusName,
+ a.ConfirmUserID, a.ConfirmDate, a.DenyReason
+FROM hrAcceptFinger a LEFT JOIN tsEmp e ON e.EmpCode = a.EmpCode;
+
 -- Payroll results (job 18): one row per employee and month, one column per field of prCalcField.
 CREATE TABLE prCalc (EmpCode TEXT, DepartmentID TEXT, SheetYear TEXT, SheetMonth TEXT, WorkDay TEXT, WorkedDay TEXT,
  BaseSalary TEXT, CalcSalary TEXT, Bonus TEXT, SocialInsurance TEXT, IncomeTax TEXT, NetSalary TEXT);
@@ -132,11 +142,32 @@ INSERT INTO inPICountItem VALUES
  ('5', 'PI250002', '1', '1', 'INV002', 'A-02', '8650001000024', '0', '', 'ш', '1', '0', '1550', 'N', '', '', '2025.04.26', '1900', '', ''),
  ('6', 'PI250002', '2', '2', 'INV004', 'B-02', '8650001000048', '300', '', 'сав', '24', '0', '720', 'N', '', '', '2026.01.31', '900', '', '');
 
+-- A count line as the mobile app reads it (CountEntity), with costs and variance computed.
+CREATE VIEW inPICountItemV AS
+SELECT '' AS RowStatus, c.PICountItemID, c.PICountNo, h.CpnyID, h.BatchNo, c.PIItemNo, c.ItemNo, c.InvtID, c.BinCode,
+ c.BarCode, i.Descr, c.CountQty, i.AvgCost, c.CountQty * i.AvgCost AS CountTotalCost, c.UnitQty, c.UnitID, c.QtyPerUnit,
+ c.CountedQty, c.CountedQty - c.CountQty AS VarianceQty, (c.CountedQty - c.CountQty) * i.AvgCost AS VarianceTotalCost,
+ c.Status, c.ReasonTypeID, c.ReasonTypeDescr, i.BaseUnitID, c.Cost, c.ExpireDate, c.CountedQty * i.AvgCost AS AvgTotalCost,
+ i.MaterialType, m.MaterialName AS MaterialTypeName, h.Status AS HStatus, c.StandardPrice
+FROM inPICountItem c JOIN inPICount h ON h.PICountNo = c.PICountNo
+ LEFT JOIN inInventory i ON i.InvtID = c.InvtID LEFT JOIN inMaterialType m ON m.MaterialType = i.MaterialType;
+-- A count header (CountHeader) with totals over its lines.
+CREATE VIEW inPICountV AS
+SELECT h.PICountNo, h.BatchNo, h.CpnyID, h.PerPost, h.TxnDate, h.TxnEmpCode, h.SiteID, h.CountType, h.CountMethod,
+ h.CountMethodValue, h.CountSortBy, SUM(l.CountQty) AS TotalCountQty, SUM(l.CountedQty) AS TotalCountedQty,
+ SUM(l.VarianceQty) AS TotalVarianceQty, SUM(l.CountTotalCost) AS TotalCountCost, SUM(l.VarianceTotalCost) AS TotalVarianceCost,
+ h.Acct, h.Sub, h.Descr, h.Status, h.Rlsed, h.AdjustNo, h.CreatedProgID, h.CreatedDate, h.CreatedUserName,
+ h.LastUpdate, h.LastUserName, h.IPAddress, h.MACAddress, '' AS RowStatus
+FROM inPICount h LEFT JOIN inPICountItemV l ON l.PICountNo = h.PICountNo
+GROUP BY h.PICountNo;
+
 -- Vendor stock movements (jobs 22, 23): R receipt (+), S sale (-), P purchase return (-); Amount at sale/cost price.
 CREATE TABLE wsInvtTran (TranNo TEXT, TranDate TEXT, TranType TEXT, VendID TEXT, InvtID TEXT, SiteID TEXT, Qty TEXT, Amount TEXT);
 INSERT INTO wsInvtTran VALUES
  ('RC0001', '2025.02.25', 'R', 'V001', 'INV001', '01', '200', '560000'),
  ('RC0002', '2025.02.25', 'R', 'V002', 'INV002', '01', '100', '150000'),
+ ('RC0005', '2025.02.26', 'R', 'V001', 'INV001', '02', '50', '140000'),
+ ('RC0006', '2025.02.26', 'R', 'V001', 'INV003', '02', '30', '66000'),
  ('RC0003', '2025.03.02', 'R', 'V001', 'INV003', '01', '120', '264000'),
  ('SL0001', '2025.03.05', 'S', 'V001', 'INV001', '01', '40', '140000'),
  ('SL0002', '2025.03.06', 'S', 'V001', 'INV003', '02', '15', '42000'),
@@ -147,6 +178,13 @@ INSERT INTO wsInvtTran VALUES
  ('SL0004', '2025.04.08', 'S', 'V001', 'INV001', '02', '25', '87500'),
  ('SL0005', '2025.04.09', 'S', 'V002', 'INV004', '02', '120', '108000'),
  ('PR0002', '2025.04.15', 'P', 'V002', 'INV002', '01', '8', '12000');
+
+-- Movements with signed quantity (R +, S and P -) and the item.
+CREATE VIEW wsInvtTranV AS
+SELECT t.*, CASE t.TranType WHEN 'R' THEN t.Qty ELSE -t.Qty END AS SignedQty,
+ CASE t.TranType WHEN 'R' THEN 'Орлого' WHEN 'S' THEN 'Борлуулалт' ELSE 'Буцаалт' END AS TypeName,
+ i.BarCode, i.Descr, s.SiteName
+FROM wsInvtTran t LEFT JOIN inInventory i ON i.InvtID = t.InvtID LEFT JOIN inSite s ON s.SiteID = t.SiteID;
 
 -- Purchase returns to vendors (job 24); lines match the P movements above.
 CREATE TABLE wsPurchaseReturn (PReturnNo TEXT, ReturnDate TEXT, VendID TEXT, SiteID TEXT, Descr TEXT, Status TEXT);
