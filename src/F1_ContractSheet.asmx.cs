@@ -695,8 +695,9 @@ namespace inPICountService
                 using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
                 {
                     // new Uri throws on a value that is not an absolute URI. That exception is
-                    // swallowed below and the method returns false.
-                    Uri myUri = new Uri(path);
+                    // swallowed below and the method returns false. Mono's Uri refuses the bare
+                    // root "/" of a local path, so that one is given as the file URI it stands for.
+                    Uri myUri = new Uri(path == "/" ? "file:///" : path);
                     System.Net.IPAddress ipAddress;
                     // IP хаягаар шалгах үед серверээс хариу ирээгүй бол ямар ч холбогдолт хийхгүй.
                     if (System.Net.IPAddress.TryParse(myUri.Host, out ipAddress) && ping.Send(ipAddress).Status != System.Net.NetworkInformation.IPStatus.Success)
