@@ -7,7 +7,7 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 run=$root/.run
-rm -rf "$run" && mkdir -p "$run/mail" /tmp/inPICount/CasePics
+rm -rf "$run" && mkdir -p "$run" /tmp/inPICount/CasePics
 dotnet build "$root/src/inPICountService.csproj" -nologo -v q
 dotnet build "$root/stubs/SqlServer/SqlServer.csproj" -nologo -v q
 

@@ -782,7 +782,8 @@ namespace inPICountService {
                     mail.IsBodyHtml = true;
                     using (SmtpClient smtp = new SmtpClient(SMTPHOST.Trim(), Convert.ToInt32(Port)))
                     {
-                        smtp.UseDefaultCredentials = true;
+                        // The credentials set next replace the default ones; Mono throws on true.
+                        smtp.UseDefaultCredentials = false;
                         smtp.Credentials = new NetworkCredential(from.Trim(), password);
                         smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
                         smtp.EnableSsl = false;

@@ -65,11 +65,18 @@ namespace Backend.Tests
         public static byte[] Report(string key) =>
             Http.GetByteArrayAsync("get_inPICount.asmx/Get_Report?key=" + Uri.EscapeDataString(key)).Result;
 
-        /// <summary>The newest messages the SMTP stand-in stored (scripts/start.sh: .run/mail/new).</summary>
+        /// <summary>The messages the SMTP stand-in stored (scripts/start.sh: .run/mail/new), headers and decoded body.</summary>
         public static string[] Mails()
         {
             string dir = Path.Combine(AppContext.BaseDirectory, "../../../../../.run/mail/new");
-            return Directory.Exists(dir) ? Directory.GetFiles(dir).Select(File.ReadAllText).ToArray() : new string[0];
+            return Directory.GetFiles(dir).Select(File.ReadAllText).Select(mail =>
+            {
+                int split = mail.IndexOf("\n\n");
+                string head = mail.Substring(0, split), body = mail.Substring(split + 2);
+                return head.Contains("Content-Transfer-Encoding: base64")
+                    ? head + "\n\n" + System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(body.Where(c => !char.IsWhiteSpace(c)))))
+                    : mail;
+            }).ToArray();
         }
     }
 }
