@@ -12,4 +12,7 @@ for i in $(seq 1 180); do
   kill -0 $stack 2>/dev/null || { cat /tmp/inPICount-start.log; exit 1; }
   sleep 1
 done
-dotnet test "$root/tests/Backend.Tests/Backend.Tests.csproj" -nologo
+dotnet test "$root/tests/Backend.Tests/Backend.Tests.csproj" -nologo | tee /tmp/inPICount-test.log
+rc=${PIPESTATUS[0]}
+sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' /tmp/inPICount-test.log
+exit $rc

@@ -31,7 +31,7 @@ namespace Backend.Tests
         [Fact]
         public void FormPostSignsInToo()
         {
-            Assert.Equal("E002", Data(Form("Login", ("token", ""), ("Name", "USER2"), ("Password", "user2pass"))).GetProperty("UserProfile").GetProperty("EmpCode").GetString());
+            Assert.Equal("E001", Data(Form("Login", ("token", ""), ("Name", "ADMIN"), ("Password", "admin123"))).GetProperty("UserProfile").GetProperty("EmpCode").GetString());
         }
 
         [Fact]

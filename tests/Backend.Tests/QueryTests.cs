@@ -27,9 +27,10 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void QueryWithoutQueryIDIsRefused()
+        public void MissingOrUnknownQueryIsRefused()
         {
             Refused(Call("Execute_Query", ("json", Json(new { ModuleID = "HR" }))), "Хүсэлт алдаатай байна.");
+            Refused(Call("Execute_Query", ("json", Json(new { QueryID = "HR_999" }))), "Could not find stored procedure 'HR_999'.");
         }
 
         [Fact]
