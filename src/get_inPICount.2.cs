@@ -323,7 +323,7 @@ namespace inPICountService {
                                 }
                                 if (xElement.Element("Speaking").Value == "")
                                 {
-                                    SendError(int.MaxValue, "Сонсох чадвар оруулаагүй байна.");
+                                    SendError(int.MaxValue, "Ярих чадвар оруулаагүй байна.");
                                     return;
                                 }
                                 if (xElement.Element("Reading").Value == "")

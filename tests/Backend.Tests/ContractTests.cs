@@ -34,7 +34,8 @@ namespace Backend.Tests
                 Assert.Equal(new[] { "H", "C", "V" }.OrderBy(k => k), Column(tables.GetProperty("isContractSheet_Status"), "ConstKey").OrderBy(k => k));
                 Assert.Equal(new[] { "01", "02", "03" }, Column(tables.GetProperty("ContractSite"), "SiteID"));
             }
-            Assert.Equal(new[] { "01", "02", "03" }, Column(Data(Call("Contract_GetProductProperty", ("ProductID", "0105"))).GetProperty("ProductProperty"), "PropertyID"));
+            Assert.Equal(new[] { "04", "05" }, Column(Data(Call("Contract_GetProductProperty", ("ProductID", "0307"))).GetProperty("ProductProperty"), "PropertyID"));
+            Assert.Equal(new[] { "04" }, Column(Data(Call("Sheet_GetProductProperty", ("ProductID", "0307"))).GetProperty("ProductProperty"), "PropertyID"));
             Refused(Call("Sheet_GetProductProperty", ("ProductID", " ")), "Бүтээгдэхүүн оруулна уу.");
         }
 

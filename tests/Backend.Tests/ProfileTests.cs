@@ -73,6 +73,7 @@ namespace Backend.Tests
             Assert.Contains(name, Column(Screen(Token, "Profile_Get", "&EmpCode=E002").GetProperty("FamilyMember"), "FirstName"));
 
             Refused(Modify(new { BusinessObject = new { ProfileType = "FamilyMember" }, FamilyMember = new[] { member with { FirstName = "" } } }), "Нэр оруулаагүй байна.");
+            Refused(Modify(new { BusinessObject = new { ProfileType = "LanguageSkill" }, LanguageSkill = new { LanguageID = "02", Listening = "3", Speaking = "", Reading = "3", Writing = "3" } }), "Ярих чадвар оруулаагүй байна.");
             Refused(Modify(new { BusinessObject = new { Note = "" } }), "Хүсэлт алдаатай байна.");
         }
 
