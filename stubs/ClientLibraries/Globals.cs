@@ -59,7 +59,7 @@ namespace Infinity.Shared.C.Globals
         public bool IsLogged { get; set; }
 
         private string ConnectionString =>
-            "Data Source=" + IP + "," + Port + ";Initial Catalog=InfinitySystem;User ID=sa;Password=stand-in";
+            "Data Source=" + IP + "," + Port + ";Initial Catalog=InfinitySystem;User ID=sa;Password=stand-in;Enlist=false";
 
         /// <summary>"" when the server answers, else the error text.</summary>
         public string Connect(string ip, int port)
@@ -97,7 +97,7 @@ namespace Infinity.Shared.C.Globals
                     case "MobileServer.ExecuteStoredProcedure":
                         return RunProcedure(args[0].ToStr(), args[1].ToStr());
                     case "MobileServer.GetReportStream":
-                        return GetReportStream(args[0].ToStr());
+                        return GetReportStream(args[1].ToStr());
                     case "CGlobals.GetListConstants":
                         return new CResult(0, "", Fill("SELECT ConstType, ConstKey, ValueNum, ValueStr1, ValueStr2 FROM smConstants"));
                     case "CUserPermission.CheckPermissions":
@@ -150,11 +150,12 @@ namespace Infinity.Shared.C.Globals
             return new CResult(0, "", Fill("EXEC " + name + " @Data", "@Data", xml));
         }
 
-        private CResult GetReportStream(string reportID)
+        /// <summary>The stored layout of the report named reportName (its ReportName and any suffix).</summary>
+        private CResult GetReportStream(string reportName)
         {
-            DataTable dt = Fill("SELECT Layout FROM smReport WHERE ReportID = @ReportID", "@ReportID", reportID).Tables[0];
+            DataTable dt = Fill("SELECT Layout FROM smReportLayout WHERE ReportName = @ReportName", "@ReportName", reportName).Tables[0];
             if (dt.Rows.Count == 0)
-                return new CResult(1, "< " + reportID + " > кодтой тайлангийн загвар олдсонгүй.");
+                return new CResult(1, "< " + reportName + " > нэртэй тайлангийн загвар олдсонгүй.");
             return new CResult { retParams = new object[] { Encoding.UTF8.GetBytes(dt.Rows[0]["Layout"].ToStr()) } };
         }
 

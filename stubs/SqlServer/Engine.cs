@@ -20,6 +20,7 @@ using Microsoft.Data.Sqlite;
 sealed class ResultSet
 {
     public string[] Names;
+    public bool[] Ints;   // columns sent as int: a table column declared INTEGER whose values all fit
     public List<string[]> Rows = new List<string[]>();
 }
 
@@ -188,11 +189,18 @@ sealed class Engine
         do
         {
             if (r.FieldCount == 0) continue;
-            var rs = new ResultSet { Names = Enumerable.Range(0, r.FieldCount).Select(r.GetName).ToArray() };
+            var schema = r.GetSchemaTable();
+            var rs = new ResultSet
+            {
+                Names = Enumerable.Range(0, r.FieldCount).Select(r.GetName).ToArray(),
+                Ints = Enumerable.Range(0, r.FieldCount)   // an expression's type name tells only its first value's type
+                    .Select(i => Equals(schema.Rows[i]["IsExpression"], false) && r.GetDataTypeName(i).Equals("INTEGER", StringComparison.OrdinalIgnoreCase)).ToArray()
+            };
             while (r.Read())
             {
                 var row = new string[r.FieldCount];
                 for (int i = 0; i < row.Length; i++) row[i] = r.IsDBNull(i) ? null : Text(r.GetValue(i));
+                for (int i = 0; i < row.Length; i++) rs.Ints[i] &= row[i] == null || int.TryParse(row[i], NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out _);
                 rs.Rows.Add(row);
             }
             sets.Add(rs);

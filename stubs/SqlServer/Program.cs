@@ -10,9 +10,11 @@
 //
 // What it speaks (facts in shared/TDS.md): PRELOGIN (encryption answered "not supported"), LOGIN7 (accepts any
 // user and password), SQL_BATCH, RPC sp_executesql (ProcID 10) or a procedure called by name, ATTENTION.
-// Every column goes out as nvarchar; a column holding a value over 4000 characters goes out as nvarchar(max).
+// A table column declared INTEGER goes out as int (INTN); every other column as nvarchar, or nvarchar(max) when
+// it holds a value over 4000 characters.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -227,9 +229,10 @@ sealed class TdsConnection
         Done(w, rpc ? (byte)0xFE : (byte)0xFD, 0, 0);
     }
 
-    // COLMETADATA + ROW per row + DONEINPROC (status MORE|COUNT). Columns are nvarchar(4000) (max length 8000
-    // bytes, value = USHORT byte length + UCS-2, 0xFFFF = NULL) or nvarchar(max) (max length 0xFFFF, PLP value:
-    // ULONGLONG total length, chunks of ULONG length + data, ULONG 0; total 0xFFFFFFFFFFFFFFFF = NULL).
+    // COLMETADATA + ROW per row + DONEINPROC (status MORE|COUNT). Columns are int (INTN length 4, value = length
+    // byte 4 + int, 0 = NULL), nvarchar(4000) (max length 8000 bytes, value = USHORT byte length + UCS-2,
+    // 0xFFFF = NULL) or nvarchar(max) (max length 0xFFFF, PLP value: ULONGLONG total length, chunks of ULONG
+    // length + data, ULONG 0; total 0xFFFFFFFFFFFFFFFF = NULL).
     static void ResultSet(BinaryWriter w, ResultSet rs)
     {
         int n = rs.Names.Length;
@@ -242,9 +245,13 @@ sealed class TdsConnection
         {
             w.Write(0u);                        // user type
             w.Write((ushort)0x0009);            // flags: nullable, updatable unknown
-            w.Write((byte)0xE7);                // NVARCHAR
-            w.Write((ushort)(max[i] ? 0xFFFF : 8000));
-            w.Write(Collation);
+            if (rs.Ints[i]) { w.Write((byte)0x26); w.Write((byte)4); }   // INTN(4): int
+            else
+            {
+                w.Write((byte)0xE7);            // NVARCHAR
+                w.Write((ushort)(max[i] ? 0xFFFF : 8000));
+                w.Write(Collation);
+            }
             string name = rs.Names[i] ?? "";
             BVarchar(w, name.Length > 128 ? name.Substring(0, 128) : name);
         }
@@ -253,6 +260,7 @@ sealed class TdsConnection
             w.Write((byte)0xD1);
             for (int i = 0; i < n; i++)
             {
+                if (rs.Ints[i]) { w.Write((byte)(row[i] == null ? 0 : 4)); if (row[i] != null) w.Write(int.Parse(row[i], CultureInfo.InvariantCulture)); continue; }
                 byte[] b = row[i] == null ? null : Encoding.Unicode.GetBytes(row[i]);
                 if (!max[i]) { w.Write((ushort)(b == null ? 0xFFFF : b.Length)); if (b != null) w.Write(b); continue; }
                 if (b == null) { w.Write(ulong.MaxValue); continue; }

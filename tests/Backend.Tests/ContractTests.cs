@@ -91,7 +91,7 @@ namespace Backend.Tests
         public void SheetListSearchesWithinThreeMonths()
         {
             JsonElement init = Data(Call("SheetList_Initialize"));
-            Assert.Equal(10, init.GetProperty("smQueryDetail").GetArrayLength());
+            Assert.Equal(Enumerable.Range(0, 14).Select(i => i.ToString()), Column(init.GetProperty("smQueryDetail"), "VisibleIndex"));
             Assert.Equal(3, init.GetProperty("isContractSheet_Status").GetArrayLength());
             Assert.Equal(new[] { "S000003", "S000004", "S000005" }, Column(Data(Search("2018.07.01", "2018.09.30")), "ContractNo"));
             Assert.Equal(new[] { "S000006", "S000007" }, Column(Data(Search("2018.10.01", "2018.12.31")), "ContractNo"));

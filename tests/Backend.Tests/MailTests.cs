@@ -24,10 +24,10 @@ namespace Backend.Tests
         public void SendEmailDeliversSubjectAndBody()
         {
             string subject = "Report " + Guid.NewGuid().ToString("N");
-            Data(Call("Send_Email", ("recipient", "boss@customer.example,hr@customer.example"), ("subject", subject), ("body", "Сайн байна уу")));
+            Data(Form("Send_Email", ("token", Token), ("recipient", "boss@customer.example,hr@customer.example"), ("subject", subject), ("body", "<p>Сайн байна уу <b>there</b></p>")));
             string mail = Delivered(subject);
             Assert.Contains("To: boss@customer.example, hr@customer.example", mail);
-            Assert.Contains("\n\nСайн байна уу", mail);
+            Assert.Contains("\n\n<p>Сайн байна уу <b>there</b></p>", mail);
             Refused(Call("Send_Email", ("recipient", ""), ("subject", subject), ("body", "x")), "Хүсэлт алдаатай байна.");
         }
 

@@ -12,7 +12,7 @@ namespace Backend.Tests
         public void QueryDetailIsSortedByVisibleIndex()
         {
             JsonElement rows = Data(Call("Get_QueryDetail", ("QueryID", "IS_043"))).GetProperty("smQueryDetail");
-            Assert.Equal(Enumerable.Range(0, 10).Select(i => i.ToString()), Column(rows, "VisibleIndex"));
+            Assert.Equal(Enumerable.Range(0, 14).Select(i => i.ToString()), Column(rows, "VisibleIndex"));
             Assert.Equal(4, Data(Call("Get_QueryDetail", ("QueryID", "HR_001"))).GetProperty("smQueryDetail").GetArrayLength());
         }
 

@@ -32,10 +32,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SuffixChoosesTheLayout()
+        {
+            string health = PdfText(Report(Key(Call("Generate_Report", ("json", Json(new { ReportID = "IS00160", Suffix = "2002", ContractNo = "S000007" }))))));
+            Assert.Contains("Эрүүл мэндийн даатгалын баталгаа", health);
+            Assert.Contains("P2002-00012", health);
+            string general = PdfText(Report(Key(Call("Generate_Report", ("json", Json(new { ReportID = "IS00160", ContractNo = "S000007" }))))));
+            Assert.Contains("Даатгалын баталгаа", general);
+            Assert.DoesNotContain("Эрүүл мэндийн даатгалын баталгаа", general);
+        }
+
+        [Fact]
         public void SheetReportIsChosenByProduct()
         {
             string sheet = PdfText(Report(Key(Call("Sheet_GenerateReport", ("json", Json(new { ProductID = "0105", InsType = "INS1", ContractNo = "S000001", SheetNo = "" }))))));
             Assert.Contains("S000001", sheet);
+            string health = PdfText(Report(Key(Call("Sheet_GenerateReport", ("json", Json(new { ProductID = "2002", InsType = "INS1", ContractNo = "S000007", SheetNo = "" }))))));
+            Assert.Contains("Эрүүл мэндийн даатгалын баталгаа", health);
         }
 
         [Fact]

@@ -114,49 +114,70 @@ INSERT INTO smUserPermission VALUES
  ('USER2', 'frmTimeSheet', 'Y', 'N', 'N', 'N', 'N'),
  ('USER2', 'frmAcceptFinger', 'Y', 'Y', 'N', 'N', 'N');
 
--- Grid column layouts (SS_GET_QueryDetail). VisibleIndex is text sorted as text: keep it 0-9.
+-- Grid column layouts (SS_GET_QueryDetail).
 -- Rows are stored out of order on purpose; the caller sorts them.
-CREATE TABLE smQueryDetail (QueryID TEXT, FieldName TEXT, Caption TEXT, VisibleIndex TEXT, Width TEXT,
+CREATE TABLE smQueryDetail (QueryID TEXT, FieldName TEXT, Caption TEXT, VisibleIndex INTEGER, Width TEXT,
  FormatString TEXT, IsVisible TEXT);
 INSERT INTO smQueryDetail VALUES
- ('IS_043', 'CustName', 'Даатгуулагч', '3', '180', '', 'Y'),
- ('IS_043', 'ContractNo', 'Баталгааны No', '1', '100', '', 'Y'),
- ('IS_043', 'PremiumAmt', 'Хураамж', '6', '110', 'n2', 'Y'),
- ('IS_043', 'ContractDate', 'Огноо', '0', '90', 'yyyy.MM.dd', 'Y'),
- ('IS_043', 'StatusName', 'Төлөв', '5', '110', '', 'Y'),
- ('IS_043', 'SheetNo', 'Баталгааны дугаар', '2', '120', '', 'Y'),
- ('IS_043', 'EndDate', 'Дуусах огноо', '9', '90', 'yyyy.MM.dd', 'Y'),
- ('IS_043', 'ProductName', 'Бүтээгдэхүүн', '4', '180', '', 'Y'),
- ('IS_043', 'BeginDate', 'Эхлэх огноо', '8', '90', 'yyyy.MM.dd', 'Y'),
- ('IS_043', 'AgentName', 'Төлөөлөгч', '7', '140', '', 'Y'),
- ('HR_001', 'EmpName', 'Ажилтны нэр', '1', '160', '', 'Y'),
- ('HR_001', 'DepartmentName', 'Хэлтэс', '2', '180', '', 'Y'),
- ('HR_001', 'EmpCode', 'Ажилтны код', '0', '80', '', 'Y'),
- ('HR_001', 'PosTypeName', 'Албан тушаалын төрөл', '3', '140', '', 'Y');
+ ('IS_043', 'CustName', 'Даатгуулагч', 3, '180', '', 'Y'),
+ ('IS_043', 'ContractNo', 'Баталгааны No', 1, '100', '', 'Y'),
+ ('IS_043', 'CustID', 'Даатгуулагчийн код', 12, '80', '', 'N'),
+ ('IS_043', 'PremiumAmt', 'Хураамж', 6, '110', 'n2', 'Y'),
+ ('IS_043', 'ContractDate', 'Огноо', 0, '90', 'yyyy.MM.dd', 'Y'),
+ ('IS_043', 'StatusName', 'Төлөв', 5, '110', '', 'Y'),
+ ('IS_043', 'InsType', 'Даатгалын төрөл', 13, '80', '', 'N'),
+ ('IS_043', 'SheetNo', 'Баталгааны дугаар', 2, '120', '', 'Y'),
+ ('IS_043', 'EndDate', 'Дуусах огноо', 9, '90', 'yyyy.MM.dd', 'Y'),
+ ('IS_043', 'ProductName', 'Бүтээгдэхүүн', 4, '180', '', 'Y'),
+ ('IS_043', 'ProductID', 'Бүтээгдэхүүний код', 10, '80', '', 'N'),
+ ('IS_043', 'BeginDate', 'Эхлэх огноо', 8, '90', 'yyyy.MM.dd', 'Y'),
+ ('IS_043', 'AgentName', 'Төлөөлөгч', 7, '140', '', 'Y'),
+ ('IS_043', 'Status', 'Төлөвийн код', 11, '80', '', 'N'),
+ ('HR_001', 'EmpName', 'Ажилтны нэр', 1, '160', '', 'Y'),
+ ('HR_001', 'DepartmentName', 'Хэлтэс', 2, '180', '', 'Y'),
+ ('HR_001', 'EmpCode', 'Ажилтны код', 0, '80', '', 'Y'),
+ ('HR_001', 'PosTypeName', 'Албан тушаалын төрөл', 3, '140', '', 'Y');
 
--- Report definitions: ObjName is the report's own procedure, Layout what GetReportStream answers.
-CREATE TABLE smReport (ReportID TEXT, ReportName TEXT, ObjName TEXT, ModuleName TEXT, Layout TEXT);
+-- Report definitions: ObjName is the report's own procedure.
+CREATE TABLE smReport (ReportID TEXT, ReportName TEXT, ObjName TEXT, ModuleName TEXT);
 INSERT INTO smReport VALUES
- ('IS00122', 'Эд хөрөнгийн даатгалын баталгаа', 'uspis_RPT_IS00122', 'IS',
+ ('IS00122', 'Эд хөрөнгийн даатгалын баталгаа', 'uspis_RPT_IS00122', 'IS'),
+ ('IS00132', 'Гэнэтийн ослын даатгалын баталгаа', 'uspis_RPT_IS00132', 'IS'),
+ ('IS00134', 'Тээврийн хэрэгслийн албан журмын даатгалын баталгаа', 'uspis_RPT_IS00134', 'IS'),
+ ('IS00155', 'Гадаадад зорчигчийн даатгалын баталгаа', 'uspis_RPT_IS00155', 'IS'),
+ ('IS00156', 'Барилга угсралтын даатгалын баталгаа', 'uspis_RPT_IS00156', 'IS'),
+ ('IS00157', 'Жолоочийн хариуцлагын даатгалын баталгаа', 'uspis_RPT_IS00157', 'IS'),
+ ('IS00158', 'Тээврийн хэрэгслийн сайн дурын даатгалын баталгаа', 'uspis_RPT_IS00158', 'IS'),
+ ('IS00160', 'Даатгалын баталгаа', 'uspis_RPT_IS00160', 'IS'),
+ ('IS00101', 'Гэрээний жагсаалт', 'uspis_RPT_IS00101', 'IS'),
+ ('HR00101', 'Ажилтны жагсаалт', 'usphr_RPT_HR00101', 'HR');
+
+-- Report layouts by name, what GetReportStream answers: a report's ReportName, or that name followed by a
+-- suffix (Generate_Report's Suffix; the product ID that Sheet_GenerateReport passes for IS00160).
+CREATE TABLE smReportLayout (ReportName TEXT, Layout TEXT);
+INSERT INTO smReportLayout VALUES
+ ('Эд хөрөнгийн даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00122" DisplayName="Эд хөрөнгийн даатгалын баталгаа" />'),
- ('IS00132', 'Гэнэтийн ослын даатгалын баталгаа', 'uspis_RPT_IS00132', 'IS',
+ ('Гэнэтийн ослын даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00132" DisplayName="Гэнэтийн ослын даатгалын баталгаа" />'),
- ('IS00134', 'Тээврийн хэрэгслийн албан журмын даатгалын баталгаа', 'uspis_RPT_IS00134', 'IS',
+ ('Тээврийн хэрэгслийн албан журмын даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00134" DisplayName="Тээврийн хэрэгслийн албан журмын даатгалын баталгаа" />'),
- ('IS00155', 'Гадаадад зорчигчийн даатгалын баталгаа', 'uspis_RPT_IS00155', 'IS',
+ ('Гадаадад зорчигчийн даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00155" DisplayName="Гадаадад зорчигчийн даатгалын баталгаа" />'),
- ('IS00156', 'Барилга угсралтын даатгалын баталгаа', 'uspis_RPT_IS00156', 'IS',
+ ('Барилга угсралтын даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00156" DisplayName="Барилга угсралтын даатгалын баталгаа" />'),
- ('IS00157', 'Жолоочийн хариуцлагын даатгалын баталгаа', 'uspis_RPT_IS00157', 'IS',
+ ('Жолоочийн хариуцлагын даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00157" DisplayName="Жолоочийн хариуцлагын даатгалын баталгаа" />'),
- ('IS00158', 'Тээврийн хэрэгслийн сайн дурын даатгалын баталгаа', 'uspis_RPT_IS00158', 'IS',
+ ('Тээврийн хэрэгслийн сайн дурын даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00158" DisplayName="Тээврийн хэрэгслийн сайн дурын даатгалын баталгаа" />'),
- ('IS00160', 'Даатгалын баталгаа', 'uspis_RPT_IS00160', 'IS',
+ ('Даатгалын баталгаа',
   '<XtraReportsLayoutSerializer Name="IS00160" DisplayName="Даатгалын баталгаа" />'),
- ('IS00101', 'Гэрээний жагсаалт', 'uspis_RPT_IS00101', 'IS',
+ ('Гэрээний жагсаалт',
   '<XtraReportsLayoutSerializer Name="IS00101" DisplayName="Гэрээний жагсаалт" />'),
- ('HR00101', 'Ажилтны жагсаалт', 'usphr_RPT_HR00101', 'HR',
-  '<XtraReportsLayoutSerializer Name="HR00101" DisplayName="Ажилтны жагсаалт" />');
+ ('Ажилтны жагсаалт',
+  '<XtraReportsLayoutSerializer Name="HR00101" DisplayName="Ажилтны жагсаалт" />'),
+ ('Даатгалын баталгаа2002',
+  '<XtraReportsLayoutSerializer Name="IS00160" DisplayName="Эрүүл мэндийн даатгалын баталгаа" />');
 
 -- Stored files (ComClass FileProc Download): Content = base64 of the bytes (UTF-8 text here).
 CREATE TABLE smStoredFile (FilePath TEXT, Content TEXT);
