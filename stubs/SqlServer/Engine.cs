@@ -9,6 +9,7 @@
 //   input lacks are skipped.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -189,18 +190,22 @@ sealed class Engine
         do
         {
             if (r.FieldCount == 0) continue;
-            var schema = r.GetSchemaTable();
+            DataTable schema = null;   // costly: asked for only when a column's type name is INTEGER
             var rs = new ResultSet
             {
                 Names = Enumerable.Range(0, r.FieldCount).Select(r.GetName).ToArray(),
                 Ints = Enumerable.Range(0, r.FieldCount)   // an expression's type name tells only its first value's type
-                    .Select(i => Equals(schema.Rows[i]["IsExpression"], false) && r.GetDataTypeName(i).Equals("INTEGER", StringComparison.OrdinalIgnoreCase)).ToArray()
+                    .Select(i => r.GetDataTypeName(i).Equals("INTEGER", StringComparison.OrdinalIgnoreCase)
+                              && Equals((schema ??= r.GetSchemaTable()).Rows[i]["IsExpression"], false)).ToArray()
             };
             while (r.Read())
             {
                 var row = new string[r.FieldCount];
-                for (int i = 0; i < row.Length; i++) row[i] = r.IsDBNull(i) ? null : Text(r.GetValue(i));
-                for (int i = 0; i < row.Length; i++) rs.Ints[i] &= row[i] == null || int.TryParse(row[i], NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out _);
+                for (int i = 0; i < row.Length; i++)
+                {
+                    row[i] = r.IsDBNull(i) ? null : Text(r.GetValue(i));
+                    rs.Ints[i] &= row[i] == null || int.TryParse(row[i], NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out _);
+                }
                 rs.Rows.Add(row);
             }
             sets.Add(rs);
