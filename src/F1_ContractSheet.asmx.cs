@@ -151,6 +151,11 @@ namespace inPICountService
                                         default: _ReportID = "IS00122"; break;
                                     }
                                 }
+                                else
+                                {
+                                    SendResult(_result);
+                                    return;
+                                }
                             }
                             break;
                         case "BODI":
@@ -179,8 +184,8 @@ namespace inPICountService
                             }
                             break;
                     }
-                    // For a company not handled above, or a lookup that fails, _ReportID stays
-                    // empty. Nothing is sent in that case.
+                    // For a company not handled above, _ReportID stays empty. Nothing is sent in
+                    // that case.
                     if (_ReportID != "") GenerateReport(token, _ReportID, _ProductCategoryID, _DataSetXML);
                 }
                 else
@@ -615,11 +620,11 @@ namespace inPICountService
                 return;
             }
 
-            if (ConnectSharedFolder(path))
+            string basePath = path;
+            if (ConnectSharedFolder(basePath))
             {
                 try
                 {
-                    string basePath = path;
                     path = Path.Combine(path, CaseNo);
                     // CaseNo comes from the request. A value such as ".." or an absolute path
                     // would leave the base folder, so it is refused before any folder is created.
@@ -636,9 +641,8 @@ namespace inPICountService
                 }
                 finally
                 {
-                    // At this point path holds the case subfolder rather than the connected root,
-                    // because it was reassigned above.
-                    DisconnectSharedFolder(path);
+                    // path now holds the case subfolder; the connection is that of the base folder.
+                    DisconnectSharedFolder(basePath);
                 }
             }
             else

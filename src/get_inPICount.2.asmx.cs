@@ -79,9 +79,9 @@ namespace inPICountService
                         EndDate = yourdate.ToString("yyyy.MM.dd");
                     }
 
-                    string data = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + EndDate + "</Value></BusinessObject>" +
-                        "<BusinessObject><FieldName>BeginDate</FieldName><Value>" + BeginDate + "</Value></BusinessObject>" +
-                         "<Permission><ScreenID>TS20004</ScreenID><UserID>" + pName + "</UserID><CpnyID>SCC</CpnyID></Permission></NewDataSet>";
+                    string data = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + XmlText(EndDate) + "</Value></BusinessObject>" +
+                        "<BusinessObject><FieldName>BeginDate</FieldName><Value>" + XmlText(BeginDate) + "</Value></BusinessObject>" +
+                         "<Permission><ScreenID>TS20004</ScreenID><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><CpnyID>SCC</CpnyID></Permission></NewDataSet>";
 
                     CResult wResult = ExecuteStoredProc(token, "uspts_GET_tsTimeSummaryMonth_MobileService", "SM", data, "");
 
@@ -172,7 +172,7 @@ namespace inPICountService
 
                     string data = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + endDate + "</Value></BusinessObject>" +
                         "<BusinessObject><FieldName>BeginDate</FieldName><Value>" + beginDate + "</Value></BusinessObject>" +
-                         "<Permission><ScreenID>TS20004</ScreenID><UserID>" + pName + "</UserID><CpnyID>SCC</CpnyID></Permission></NewDataSet>";
+                         "<Permission><ScreenID>TS20004</ScreenID><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><CpnyID>SCC</CpnyID></Permission></NewDataSet>";
 
                     CResult wResult = ExecuteStoredProc(token, "uspts_GET_tsTimeSummaryMonth_MobileService_RTM", "SM", data, "");
 
@@ -200,7 +200,7 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getDashboard(string pName, string pVendID, string pBDate, string pEDate)
+        public void getDashboard(string token, string pName, string pVendID, string pBDate, string pEDate)
         {
             this.connection = new SqlConnection(connetionString);
 
@@ -208,10 +208,16 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
 
                 connection.Open();
                 isConnected = true;
-                string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID><VendID>" + pVendID + "</VendID><BeginDate>" + pBDate + "</BeginDate><EndDate>" + pEDate + "</EndDate></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><VendID>" + XmlText(pVendID) + "</VendID><BeginDate>" + XmlText(pBDate) + "</BeginDate><EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
 
                 SqlDataAdapter da;
@@ -278,10 +284,10 @@ namespace inPICountService
                 CGlobalsERP wGlobalsERP;
                 if (CheckLogin(token, out wGlobalsERP))
                 {
-                    string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID>" +
-                        "<VendID>" + pVendID + "</VendID>" +
-                        "<BeginDate>" + pBDate + "</BeginDate>" +
-                        "<EndDate>" + pEDate + "</EndDate></BusinessObject></NewDataSet>";
+                    string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID>" +
+                        "<VendID>" + XmlText(pVendID) + "</VendID>" +
+                        "<BeginDate>" + XmlText(pBDate) + "</BeginDate>" +
+                        "<EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
                     CResult wResult = ExecuteQuery(token, "uspws_SEL_InvtBalance_WebService", "IN", data, "");
 
@@ -316,7 +322,7 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getWsPurchaseReturn(string pName, string pPReturnNo)
+        public void getWsPurchaseReturn(string token, string pName, string pPReturnNo)
         {
             this.connection = new SqlConnection(connetionString);
 
@@ -324,10 +330,16 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
 
                 connection.Open();
                 isConnected = true;
-                string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID><PReturnNo>" + pPReturnNo + "</PReturnNo></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><PReturnNo>" + XmlText(pPReturnNo) + "</PReturnNo></BusinessObject></NewDataSet>";
 
 
                 SqlDataAdapter da;
@@ -375,7 +387,7 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getCmTarifPaymentItem(string pName, string pTarifPaymentNo)
+        public void getCmTarifPaymentItem(string token, string pName, string pTarifPaymentNo)
         {
             this.connection = new SqlConnection(connetionString);
 
@@ -383,10 +395,16 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
 
                 connection.Open();
                 isConnected = true;
-                string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID><TarifPaymentNo>" + pTarifPaymentNo + "</TarifPaymentNo></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><TarifPaymentNo>" + XmlText(pTarifPaymentNo) + "</TarifPaymentNo></BusinessObject></NewDataSet>";
 
 
                 SqlDataAdapter da;
@@ -433,7 +451,7 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getTarifPayment(string pName, string pVendID, string pBDate, string pEDate)
+        public void getTarifPayment(string token, string pName, string pVendID, string pBDate, string pEDate)
         {
             this.connection = new SqlConnection(connetionString);
 
@@ -441,16 +459,22 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
                 connection.Open();
                 isConnected = true;
-                string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID><VendID>" + pVendID + "</VendID><BeginDate>" + pBDate + "</BeginDate><EndDate>" + pEDate + "</EndDate></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><VendID>" + XmlText(pVendID) + "</VendID><BeginDate>" + XmlText(pBDate) + "</BeginDate><EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
 
                 SqlDataAdapter da;
 
                 da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
-                this.command.CommandText = "USE [TERMINALERP] EXEC uspws_SEL_wsPurchaseReturn_WebService @pData,0,''";
+                this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_cmTarifPayment_WebService @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
                 da.SelectCommand = this.command;
                 DataSet ds = new DataSet();
@@ -499,7 +523,7 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getInvtBalanceByInvt(string pName, string pInvtID, string pVendID, string pBDate, string pEDate)
+        public void getInvtBalanceByInvt(string token, string pName, string pInvtID, string pVendID, string pBDate, string pEDate)
         {
             this.connection = new SqlConnection(connetionString);
 
@@ -507,13 +531,19 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
 
                 connection.Open();
                 isConnected = true;
-                string data = "<NewDataSet><BusinessObject><UserID>" + pName + "</UserID><InvtID>" + pInvtID + "</InvtID>" +
-                    "<VendID>" + pVendID + "</VendID>" +
-                    "<BeginDate>" + pBDate + "</BeginDate>" +
-                    "<EndDate>" + pEDate + "</EndDate></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><InvtID>" + XmlText(pInvtID) + "</InvtID>" +
+                    "<VendID>" + XmlText(pVendID) + "</VendID>" +
+                    "<BeginDate>" + XmlText(pBDate) + "</BeginDate>" +
+                    "<EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
                 SqlDataAdapter da;
 
@@ -611,7 +641,7 @@ namespace inPICountService
                 if (CheckLogin(token, out wGlobalsERP))
                 {
                     
-                    string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + pEmpCode + "</EmpCode><SheetDate>" + pSheetdate + "</SheetDate><RegDate>" + pLast + "</RegDate></EmpAcceptFinger></NewDataSet>";
+                    string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetDate>" + XmlText(pSheetdate) + "</SheetDate><RegDate>" + XmlText(pLast) + "</RegDate></EmpAcceptFinger></NewDataSet>";
                     CResult wResult1 = ExecuteQuery(token, "uspis_GET_hrEmpAcceptFinger", "SM", xml, "");
                   
                     if (wResult1.retType != 0)
@@ -643,7 +673,7 @@ namespace inPICountService
                         }
                         x += "<CheckInTime>" + ds2.Tables[0].Rows[0]["CheckInTime"].ToString() + "</CheckInTime>" +
                          "<CheckOutTime>" + ds2.Tables[0].Rows[0]["CheckOutTime"].ToString() + "</CheckOutTime>" +
-                         "<ReasonDescr>" + ds2.Tables[0].Rows[0]["ReasonDescr"].ToString() + "</ReasonDescr>" +
+                         "<ReasonDescr>" + XmlText(ds2.Tables[0].Rows[0]["ReasonDescr"]) + "</ReasonDescr>" +
                          "<RegUserID>" + ds2.Tables[0].Rows[0]["RegUserID"].ToString() + "</RegUserID>" +
                          "<RegDate>" + ds2.Tables[0].Rows[0]["RegDate"].ToString() + "</RegDate>" +
                          "<IsExcused>" + ds2.Tables[0].Rows[0]["IsExcused"].ToString() + "</IsExcused>" +
@@ -655,8 +685,13 @@ namespace inPICountService
                          "<MACAddress>" + ds2.Tables[0].Rows[0]["MACAddress"].ToString() + "</MACAddress>" +
 
                          "</hrEmpAcceptFinger><Permission>" +
-                         "<UserID>" + pName + "</UserID>" +
+                         "<UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID>" +
                          "<CpnyID>SCC</CpnyID></Permission></NewDataSet>";
+                    }
+                    else
+                    {
+                        SendError(int.MaxValue, "Мэдээлэл олдсонгүй.");
+                        return;
                     }
 
 
@@ -705,7 +740,7 @@ namespace inPICountService
                 if (CheckLogin(token, out wGlobalsERP))
                 {
                     
-                    string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + pEmpCode + "</EmpCode><SheetDate>" + pSheetdate + "</SheetDate><RegDate>" + pLast + "</RegDate></EmpAcceptFinger></NewDataSet>";
+                    string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetDate>" + XmlText(pSheetdate) + "</SheetDate><RegDate>" + XmlText(pLast) + "</RegDate></EmpAcceptFinger></NewDataSet>";
                     CResult wResult1 = ExecuteQuery(token, "uspis_GET_hrEmpAcceptFinger", "SM", xml, "");
 
                     if (wResult1.retType != 0)
@@ -731,14 +766,19 @@ namespace inPICountService
                                 "<CheckOut>" + ds2.Tables[0].Rows[0]["CheckOut"].ToString() + "</CheckOut>" +
                                 "<CheckInTime>" + ds2.Tables[0].Rows[0]["CheckInTime"].ToString() + "</CheckInTime>" +
                                 "<CheckOutTime>" + ds2.Tables[0].Rows[0]["CheckOutTime"].ToString() + "</CheckOutTime>" +
-                                "<BReason>" + pReason + "</BReason>" +
+                                "<BReason>" + XmlText(pReason) + "</BReason>" +
                                 "<AcceptFingerNo>" + ds2.Tables[0].Rows[0]["AcceptFingerNo"].ToString() + "</AcceptFingerNo>" +
-                                "<UserID>" + pName + "</UserID>" +
+                                "<UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID>" +
                                 "<IPAddress>" + ds2.Tables[0].Rows[0]["IPAddress"].ToString() + "</IPAddress>" +
                                 "<MACAddress>" + ds2.Tables[0].Rows[0]["MACAddress"].ToString() + "</MACAddress>" +
                                 "</hrEmpAcceptFinger><Permission>" +
-                                "<UserID>ADMIN</UserID>" +
+                                "<UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID>" +
                                 "<CpnyID>SCC</CpnyID></Permission></NewDataSet>";
+                    }
+                    else
+                    {
+                        SendError(int.MaxValue, "Мэдээлэл олдсонгүй.");
+                        return;
                     }
 
                     CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerDeny", "SM", x, "");
@@ -771,7 +811,7 @@ namespace inPICountService
                 CGlobalsERP wGlobalsERP;
                 if (CheckLogin(token, out wGlobalsERP))
                 {
-                    string query = "<NewDataSet><Table><UserID>" + pName + "</UserID></Table></NewDataSet>";
+                    string query = "<NewDataSet><Table><UserID>" + XmlText(pName) + "</UserID></Table></NewDataSet>";
                     CResult wResult = ExecuteQuery(token, "HR_AcceptFinger_History", "SM", query.ToString(), "");
 
                     if (wResult.retType != 0)
@@ -806,7 +846,7 @@ namespace inPICountService
                     return;
                 }
                 DataTable Table;
-                string data = "<NewDataSet><BusinessObject><FieldName>CustID</FieldName><Value>" + CustID + "</Value></BusinessObject><BusinessObject><FieldName>Name</FieldName><Value>" + Name + "</Value></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><FieldName>CustID</FieldName><Value>" + XmlText(CustID) + "</Value></BusinessObject><BusinessObject><FieldName>Name</FieldName><Value>" + XmlText(Name) + "</Value></BusinessObject></NewDataSet>";
 
                 CResult wResult = ExecuteQuery(token, "uspar_GET_ContractCustomer", "SM", data,"");
 
@@ -881,7 +921,7 @@ namespace inPICountService
                 }
                 DataSet wDataSet = new DataSet();
                 DataTable Table;
-                string data = "<NewDataSet><BusinessObject><FieldName>CustID</FieldName><Value>" + CustID + "</Value></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><FieldName>CustID</FieldName><Value>" + XmlText(CustID) + "</Value></BusinessObject></NewDataSet>";
 
                 CResult wResult = ExecuteQuery(token, "IS_160", "SM", data, "");
 
@@ -917,7 +957,7 @@ namespace inPICountService
 
                 DataSet wDataSet = new DataSet();
                 DataTable Table;
-                string data = "<NewDataSet><BusinessObject><FieldName>VehicleID</FieldName><Value>" + VehicleID + "</Value></BusinessObject></NewDataSet>";
+                string data = "<NewDataSet><BusinessObject><FieldName>VehicleID</FieldName><Value>" + XmlText(VehicleID) + "</Value></BusinessObject></NewDataSet>";
 
                 CResult wResult = ExecuteQuery(token, "IS_161", "SM", data, "");
 

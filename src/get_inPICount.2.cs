@@ -450,6 +450,11 @@ namespace inPICountService {
         {
             byte[] cheatText = (byte[])System.Web.HttpRuntime.Cache[key];
             Context.Response.Clear();
+            if (cheatText == null)
+            {
+                SendError(int.MaxValue, "Мэдээлэл олдсонгүй.");
+                return;
+            }
 
             Context.Response.BinaryWrite(cheatText);
         }
@@ -755,7 +760,7 @@ namespace inPICountService {
             {
                 this.connection = new SqlConnection(this.connetionString);
                 this.connection.Open();
-                get_inPICount.isConnected = true;
+                this.isConnected = true;
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "SELECT ConstType, ValueStr1 FROM InfinitySystem..smConstants WITH(NOLOCK) WHERE ConstType IN('PRemail_lastSent','PRemail_from','PRemail_password','PRemail_SMTPHost', 'PRemail_Port','PRemail_TimeOut','PRemail_EnableSSL','PRemail_UseDefCred');";
@@ -769,6 +774,7 @@ namespace inPICountService {
                 SMTPHOST = dataTable1.Select("ConstType = 'PRemail_SMTPHost'")[0]["ValueStr1"].ToString();
                 Port = dataTable1.Select("ConstType = 'PRemail_Port'")[0]["ValueStr1"].ToString();
                 password = dataTable1.Select("ConstType = 'PRemail_password'")[0]["ValueStr1"].ToString();
+                bool enableSSL = dataTable1.Select("ConstType = 'PRemail_EnableSSL'")[0]["ValueStr1"].ToString() == "Y";
 
                 using (MailMessage mail = new MailMessage())
                 {
@@ -786,7 +792,7 @@ namespace inPICountService {
                         smtp.UseDefaultCredentials = false;
                         smtp.Credentials = new NetworkCredential(from.Trim(), password);
                         smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
-                        smtp.EnableSsl = false;
+                        smtp.EnableSsl = enableSSL;
                         smtp.Timeout = 90000;
                         smtp.SendCompleted += new SendCompletedEventHandler(smtp_SendCompleted);
                         smtp.Send(mail);
@@ -797,9 +803,9 @@ namespace inPICountService {
             }
             catch (System.Net.WebException)
             {
-                if (get_inPICount.isConnected)
+                if (this.isConnected)
                 {
-                    get_inPICount.isConnected = false;
+                    this.isConnected = false;
                     this.command.Dispose();
                     this.connection.Close();
                 }
@@ -807,9 +813,9 @@ namespace inPICountService {
             }
             catch (Exception)
             {
-                if (get_inPICount.isConnected)
+                if (this.isConnected)
                 {
-                    get_inPICount.isConnected = false;
+                    this.isConnected = false;
                     this.command.Dispose();
                     this.connection.Close();
                 }
@@ -817,9 +823,9 @@ namespace inPICountService {
             }
             finally
             {
-                if (get_inPICount.isConnected)
+                if (this.isConnected)
                 {
-                    get_inPICount.isConnected = false;
+                    this.isConnected = false;
                     this.command.Dispose();
                     this.connection.Close();
                 }
@@ -836,7 +842,7 @@ namespace inPICountService {
             {
                 this.connection = new SqlConnection(this.connetionString);
                 this.connection.Open();
-                get_inPICount.isConnected = true;
+                this.isConnected = true;
                 string pXmlIn = "<DataSet><BusinessObject><FieldName>UserID</FieldName><Value>" + SecurityElement.Escape(pName) + "</Value></BusinessObject></DataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
@@ -862,9 +868,9 @@ namespace inPICountService {
             }
             finally
             {
-                if (get_inPICount.isConnected)
+                if (this.isConnected)
                 {
-                    get_inPICount.isConnected = false;
+                    this.isConnected = false;
                     this.command.Dispose();
                     this.connection.Close();
                 }

@@ -496,10 +496,11 @@ namespace inPICountService
                     doc.Root.Add(XElement.Parse("<BusinessObject><UserName>" + _globals.LoggedSysuser.UserName + "</UserName>" + "<IPAddress /><MacAddress /></BusinessObject>"));
 
                     // Items are stamped with the returned number before saving, which lets new
-                    // items from an add request join a contract that had no number until now.
+                    // items from an add request join a contract that had no number until now. An
+                    // item whose empty number was removed above gets the element back.
                     xContractItems.ForEach(item =>
                     {
-                        item.Element("ContractNo").Value = ContractNo;
+                        item.SetElementValue("ContractNo", ContractNo);
                     });
 
                     // The items are saved by a second, separate call. If it fails, the header

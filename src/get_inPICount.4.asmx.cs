@@ -134,6 +134,25 @@ namespace inPICountService
 
             return "success";
         } 
+
+        /// <summary>
+        /// Signs in with the name and password that a mobile method receives, and signs out again.
+        /// Throws when they are refused, so that the method answers its own failure.
+        /// </summary>
+        private void CheckUserLogin(string uname, string pass)
+        {
+            if (!ReadConfig()) throw new Exception("Тохиргооны мэдээлэл олдсонгүй.");
+            CGlobalsERP _globals = InitGlobals();
+            try
+            {
+                string reslt = AppServerLogin(_globals, uname, pass);
+                if (reslt != "success") throw new Exception(reslt);
+            }
+            finally
+            {
+                _globals.Remote.Disconnect();
+            }
+        }
         #endregion
 
         #region process control
@@ -265,6 +284,8 @@ namespace inPICountService
                         LoadConstants(_globals);
                     Thread.Sleep(300);
                 }
+                if (_Constants == null)
+                    return new CResult(int.MaxValue, "Мэдээлэл олдсонгүй.");
 
                 DataRow[] drs = _Constants.Select("ConstType = '" + (ConstType ?? "").Replace("'", "''") + "'");
                 return new CResult(0, "", (drs.Length > 0 ? drs.CopyToDataTable() : _Constants.Clone()).DefaultView.ToTable(ConstType, false, new string[] { "ConstKey", "ValueNum", "ValueStr1", "ValueStr2" }));
@@ -491,8 +512,7 @@ namespace inPICountService
                     sbL.Append("{");
                     for (int j = 0; j < dt.Columns.Count; j++)
                     {
-                        dt.Rows[i][j] = dt.Rows[i][j].ToString().Replace("'", "");
-                        tmp = tmp.Replace(dt.Columns[j] + j.ToString() + "¾", dt.Rows[i][j].ToString());
+                        tmp = tmp.Replace(dt.Columns[j] + j.ToString() + "¾", HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString().Replace("'", "")));
                     }
                     sbL.Append(tmp + "},");
                 }
@@ -531,7 +551,7 @@ namespace inPICountService
         #region Web API
 
 
-        public static bool isConnected = false;
+        public bool isConnected = false;
         public static string mVersion = "3.3.0.2";
         private static readonly object lockObj = new object();
 

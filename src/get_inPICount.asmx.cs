@@ -25,6 +25,7 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
@@ -35,13 +36,13 @@ namespace inPICountService
                                   "                                  </BusinessObject>\r\n" +
                                   "                                  <BusinessObject>\r\n" +
                                     "                                    <FieldName>EndDate</FieldName>\r\n" +
-                                    "                                    <Value>2018.10.10</Value>\r\n" +
+                                    "                                    <Value>" + DateTime.Today.ToString("yyyy.MM.dd") + "</Value>\r\n" +
                                   "                                  </BusinessObject>\r\n" +
                                   "                                  <BusinessObject>\r\n" +
                                     "                                    <FieldName>BeginDate</FieldName>\r\n" +
-                                    "                                    <Value>2018.01.01</Value>\r\n" +
+                                    "                                    <Value>" + DateTime.Today.ToString("yyyy.01.01") + "</Value>\r\n" +
                                   "                                  </BusinessObject>\r\n" +
-                                "                                <Permission><ScreenID>IS00027</ScreenID><UserID>" + pName + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
+                                "                                <Permission><ScreenID>IS00027</ScreenID><UserID>" + XmlText(pName) + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
 
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
@@ -64,7 +65,7 @@ namespace inPICountService
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "[]]";
+                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
                     }
                     b = b.Substring(0, b.Length - 1);
                     Context.Response.Write(a + "," + b + "}");
@@ -98,6 +99,7 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
@@ -120,13 +122,13 @@ namespace inPICountService
                                   "                                  </BusinessObject>\r\n" +
                                   "                                  <BusinessObject>\r\n" +
                                     "                                    <FieldName>EndDate</FieldName>\r\n" +
-                                    "                                    <Value>2018.10.15</Value>\r\n" +
+                                    "                                    <Value>" + DateTime.Today.ToString("yyyy.MM.dd") + "</Value>\r\n" +
                                   "                                  </BusinessObject>\r\n" +
                                   "                                  <BusinessObject>\r\n" +
                                     "                                    <FieldName>BeginDate</FieldName>\r\n" +
-                                    "                                    <Value>2018.01.01</Value>\r\n" +
+                                    "                                    <Value>" + DateTime.Today.ToString("yyyy.01.01") + "</Value>\r\n" +
                                   "                                  </BusinessObject>\r\n" +
-                                "                                <Permission><ScreenID>IS00021</ScreenID><UserID>" + pName + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
+                                "                                <Permission><ScreenID>IS00021</ScreenID><UserID>" + XmlText(pName) + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
 
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
@@ -151,7 +153,7 @@ namespace inPICountService
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "[]]";
+                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
                     }
                     if (ds.Tables[2].Rows.Count > 0)
                     {
@@ -159,7 +161,7 @@ namespace inPICountService
                     }
                     else
                     {
-                        c = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 3) + "[]]";
+                        c = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 3) + "]}";
                     }
                     b = b.Substring(0, b.Length - 1);
                     c = c.Substring(0, c.Length - 1);
@@ -194,16 +196,17 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
                 String pString = "<NewDataSet>\r\n" +
                                       "                                      <BusinessObject>\r\n" +
-                                        "                                        <FieldName>IndemnityNo</FieldName><Value>" + pIndemnityNo + "</Value> </BusinessObject>\r\n" +
+                                        "                                        <FieldName>IndemnityNo</FieldName><Value>" + XmlText(pIndemnityNo) + "</Value> </BusinessObject>\r\n" +
                                         "                                        <BusinessObject>\r\n" +
-                                        "                                        <FieldName>Status</FieldName><Value>" + pStatus + "</Value> </BusinessObject>\r\n" +
+                                        "                                        <FieldName>Status</FieldName><Value>" + XmlText(pStatus) + "</Value> </BusinessObject>\r\n" +
                                         "                                        <BusinessObject>\r\n" +
-                                        "                                        <FieldName>Reason</FieldName><Value>" + pReason + "</Value> </BusinessObject>\r\n" +
+                                        "                                        <FieldName>Reason</FieldName><Value>" + XmlText(pReason) + "</Value> </BusinessObject>\r\n" +
                                   "                                  </NewDataSet>";
 
                 SqlDataAdapter da = new SqlDataAdapter();
@@ -247,11 +250,12 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
                 String pString = "<NewDataSet><isContract>" +
-                                    "<ContractNo>" + pContractNo + "</ContractNo><SheetNo>" + pSheetNo + "</SheetNo><IndemnityNo>" + pIndemnityNo + "</IndemnityNo>" +
+                                    "<ContractNo>" + XmlText(pContractNo) + "</ContractNo><SheetNo>" + XmlText(pSheetNo) + "</SheetNo><IndemnityNo>" + XmlText(pIndemnityNo) + "</IndemnityNo>" +
                                    "</isContract></NewDataSet>";
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
@@ -298,6 +302,7 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 String pStrMonth = "";
                 switch (pMonth)
                 {
@@ -382,7 +387,7 @@ namespace inPICountService
 
                 connection.Open();
                 isConnected = true;
-                String pString = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + pEndDate + "</Value></BusinessObject><BusinessObject><FieldName>BeginDate</FieldName><Value>" + pBeginDate + "</Value></BusinessObject><Permission><ScreenID>TS20004</ScreenID><UserID>" + pName + "</UserID><CpnyID>TELRIRIX</CpnyID></Permission></NewDataSet>";
+                String pString = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + pEndDate + "</Value></BusinessObject><BusinessObject><FieldName>BeginDate</FieldName><Value>" + pBeginDate + "</Value></BusinessObject><Permission><ScreenID>TS20004</ScreenID><UserID>" + XmlText(pName) + "</UserID><CpnyID>TELRIRIX</CpnyID></Permission></NewDataSet>";
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
                 command.CommandText = "USE [InfinitySystem] EXEC uspts_SELECT_tsTimeSummaryWorkDay_MobileService @pString,0,''";
@@ -400,13 +405,13 @@ namespace inPICountService
                     String b = "";
                     if (ds.Tables[1].Rows.Count > 0)
                     {
-                        b = ConvertDataTabletoString(ds.Tables[1]);
+                        b = "\"TimeSheetDtl1\" : " + ConvertDataTabletoString(ds.Tables[1]);
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "[]]";
+                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]";
                     }
-                    Context.Response.Write(b);
+                    Context.Response.Write(a + "," + b + "}");
                 }
                 else
                 {
@@ -446,9 +451,9 @@ namespace inPICountService
                 if (this.CheckLogin(token, out pGlobal))
                 {
                     string _pString = "<NewDataSet><Table>\r\n" +
-                                    "                                    <DepartmentID>" + pDepartmentID + "</DepartmentID><EmpCode>" + pEmpCode + "</EmpCode><SheetDate>" + pSheetDate + "</SheetDate><ReasonID>" + pReasonID + "</ReasonID><Reason>" + pReason + "</Reason>" +
-                                    "<CheckIn>" + pIsCheckInstr + "</CheckIn><CheckInTime>" + pCheckIn + "</CheckInTime><CheckOut>" + pIsCheckOutstr + "</CheckOut><CheckOutTime>" + pCheckOut + "</CheckOutTime><Overtime>" + pOvertime + "</Overtime>" +
-                                    "<IsFullday>" + pIsfulldaystr + "</IsFullday><IsWithwage>" + pIswithwagestr + "</IsWithwage><IsExcused>" + pIsExcused + "</IsExcused><UserID>" + pName + "</UserID>" +
+                                    "                                    <DepartmentID>" + XmlText(pDepartmentID) + "</DepartmentID><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetDate>" + XmlText(pSheetDate) + "</SheetDate><ReasonID>" + XmlText(pReasonID) + "</ReasonID><Reason>" + XmlText(pReason) + "</Reason>" +
+                                    "<CheckIn>" + pIsCheckInstr + "</CheckIn><CheckInTime>" + XmlText(pCheckIn) + "</CheckInTime><CheckOut>" + pIsCheckOutstr + "</CheckOut><CheckOutTime>" + XmlText(pCheckOut) + "</CheckOutTime><Overtime>" + pOvertime + "</Overtime>" +
+                                    "<IsFullday>" + pIsfulldaystr + "</IsFullday><IsWithwage>" + pIswithwagestr + "</IsWithwage><IsExcused>" + XmlText(pIsExcused) + "</IsExcused><UserID>" + XmlText(pName) + "</UserID>" +
                                     "<IPAddress>fe80::1dfd:9e7b:d0f6:d11e%11</IPAddress><MACAddress>7A:79:19:08:B9:EC</MACAddress>" +
                                    "</Table></NewDataSet>";
 
@@ -499,11 +504,12 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
                 String pString = "<NewDataSet><Table>\r\n" +
-                                    "                                    <EmpCode>" + pEmpCode + "</EmpCode></Table></NewDataSet>";
+                                    "                                    <EmpCode>" + XmlText(pEmpCode) + "</EmpCode></Table></NewDataSet>";
 
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
@@ -542,13 +548,19 @@ namespace inPICountService
 
         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(UseHttpGet = true, ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
-        public void getPrCalcList(string pDepartmentID, string pPropertyID, string pEmpCode, string pMonth, string pYear)
+        public void getPrCalcList(string token, string pDepartmentID, string pPropertyID, string pEmpCode, string pMonth, string pYear)
         {
             connection = new SqlConnection(connetionString);
             try
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CGlobalsERP wGlobalsERP;
+                if (!CheckLogin(token, out wGlobalsERP))
+                {
+                    SendError(101, "Дахин нэвтэрнэ үү.");
+                    return;
+                }
                 String pStrMonth = "";
                 switch (pMonth)
                 {
@@ -592,7 +604,7 @@ namespace inPICountService
 
                 connection.Open();
                 isConnected = true;
-                String pString = "<NewDataSet><BusinessObject><DepartmentID>" + pDepartmentID + "</DepartmentID><CustomizePropertyID>01102</CustomizePropertyID><EmpCode>" + pEmpCode + "</EmpCode><SheetYear>" + pYear + "</SheetYear><SheetMonth>" + pStrMonth + "</SheetMonth></BusinessObject><Permission><UserID>ADMIN</UserID><CpnyID>TELRIRIX</CpnyID></Permission></NewDataSet>";
+                String pString = "<NewDataSet><BusinessObject><DepartmentID>" + XmlText(pDepartmentID) + "</DepartmentID><CustomizePropertyID>01102</CustomizePropertyID><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetYear>" + XmlText(pYear) + "</SheetYear><SheetMonth>" + pStrMonth + "</SheetMonth></BusinessObject><Permission><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><CpnyID>TELRIRIX</CpnyID></Permission></NewDataSet>";
                 SqlDataAdapter da = new SqlDataAdapter();
                 command = connection.CreateCommand();
                 command.CommandText = "USE [InfinitySystem] EXEC PR_GET_CalcList_MobileService @pString,0,''";

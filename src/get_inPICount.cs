@@ -158,15 +158,16 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
                 string strData = "<DataSet><BusinessObject>" +
                           "<FieldName>PICountNo</FieldName>" +
-                          "<Value>" + pCountNo + "</Value>" +
+                          "<Value>" + XmlText(pCountNo) + "</Value>" +
                                  "</BusinessObject>" +
                                  "<BusinessObject>" +
                                    "<FieldName>BarCode</FieldName>" +
-                                   "<Value>" + pBarcode + "</Value>" +
+                                   "<Value>" + XmlText(pBarcode) + "</Value>" +
                                  "</BusinessObject>" +
                        "</DataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
@@ -229,12 +230,13 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
                 string strData = "<DataSet><BusinessObject>" +
                           "<FieldName>PICountNo</FieldName>" +
-                          "<Value>" + pCountNo + "</Value>" +
+                          "<Value>" + XmlText(pCountNo) + "</Value>" +
                                  "</BusinessObject>" +
                        "</DataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
@@ -261,7 +263,6 @@ namespace inPICountService
             }
             catch (Exception)
             {
-                isConnected = false;
                 Context.Response.Write("{\"PICountNo\" : \"\",\"BatchNo\" : \"\",\"CpnyID\" : \"\",\"PerPost\" : \"\",\"TxnDate\" : \"\",\"TxnEmpCode\" : \"\","+
                                         "\"SiteID\" : \"\",\"CountType\" : \"\",\"CountMethod\" : \"\",\"CountMethodValue\" : \"\",\"CountSortBy\" : \"0\","+
                                         "\"TotalCountQty\" : \"0\",\"TotalCountedQty\" : \"0\",\"TotalVarianceQty\" : \"0\",\"TotalCountCost\" : \"0\","+
@@ -292,12 +293,13 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
 
                 string strData = "<DataSet><BusinessObject>" +
                           "<FieldName>PICountNo</FieldName>" +
-                          "<Value>" + pCountNo + "</Value>" +
+                          "<Value>" + XmlText(pCountNo) + "</Value>" +
                                  "</BusinessObject>" +
                        "</DataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
@@ -338,7 +340,6 @@ namespace inPICountService
             }
             catch (Exception)
             {
-                isConnected = false;
                 Context.Response.Write("{  \"CountEntity\":[  {  \"RowStatus\":\"LoginFailed\"" +
                                             ",\"PICountItemID\":\"\",\"PICountNo\":\"\",\"CpnyID\":\"\",\"BatchNo\":\"\",\"PIItemNo\":\"\",\"ItemNo\":\"\"," +
                                                 "\"InvtID\":\"\",\"BinCode\":\"\",\"BarCode\":\"\",\"Descr\":\"\",\"CountQty\":\"0\",\"AvgCost\":\"0\"," +
@@ -372,6 +373,7 @@ namespace inPICountService
             {
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
 
                 JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
                 PICountItem pICountItem = jsSerializer.Deserialize<PICountItem>(pJsonData);
@@ -382,35 +384,35 @@ namespace inPICountService
                 isConnected = true;
                 string postData = "<DataSet>" +
                                         "<BusinessObject> " +
-                                            "<AvgCost>"+pICountItem.AvgCost+"</AvgCost>" +
-                                            "<AvgTotalCost>" + pICountItem.AvgTotalCost + "</AvgTotalCost>" +
-                                            "<BarCode>" + pICountItem.BarCode + "</BarCode>" +
-                                            "<BaseUnitID>" + pICountItem.BaseUnitID + "</BaseUnitID>" +
-                                            "<BatchNo>" + pICountItem.BatchNo + "</BatchNo>" +
-                                            "<BinCode>" + pICountItem.BinCode + "</BinCode>" +
-                                            "<Cost>" + pICountItem.Cost + "</Cost>" +
-                                            "<CountedQty>" + pICountItem.CountedQty + "</CountedQty>" +
-                                            "<CountQty>" + pICountItem.CountQty + "</CountQty>" +
-                                            "<CountTotalCost>" + pICountItem.CountTotalCost + "</CountTotalCost>" +
-                                            "<CpnyID>" + pICountItem.CpnyID + "</CpnyID>" +
-                                            "<Descr>" + pICountItem.Descr + "</Descr>" +
-                                            "<ExpireDate>" + pICountItem.ExpireDate + "</ExpireDate>" +
-                                            "<InvtID>" + pICountItem.InvtID + "</InvtID>" +
-                                            "<ItemNo>" + pICountItem.ItemNo + "</ItemNo>" +
-                                            "<MaterialType>" + pICountItem.MaterialType + "</MaterialType>" +
-                                            "<MaterialTypeName>" + pICountItem.MaterialTypeName + "</MaterialTypeName>" +
-                                            "<PICountItemID>" + pICountItem.PICountItemID + "</PICountItemID>" +
-                                            "<PICountNo>" + pICountItem.PICountNo + "</PICountNo>" +
-                                            "<PIItemNo>" + pICountItem.PIItemNo + "</PIItemNo>" +
-                                            "<QtyPerUnit>" + pICountItem.QtyPerUnit + "</QtyPerUnit>" +
-                                            "<ReasonTypeDescr>" + pICountItem.ReasonTypeDescr + "</ReasonTypeDescr>" +
-                                            "<ReasonTypeID>" + pICountItem.ReasonTypeID + "</ReasonTypeID>" +
-                                            "<RowStatus>" + pICountItem.RowStatus + "</RowStatus>" +
-                                            "<Status>" + pICountItem.Status + "</Status>" +
-                                            "<UnitID>" + pICountItem.UnitID + "</UnitID>" +
-                                            "<UnitQty>" + pICountItem.UnitQty + "</UnitQty>" +
-                                            "<VarianceQty>" + pICountItem.VarianceQty + "</VarianceQty>" +
-                                            "<VarianceTotalCost>" + pICountItem.VarianceTotalCost + "</VarianceTotalCost>" +
+                                            "<AvgCost>"+XmlText(pICountItem.AvgCost)+"</AvgCost>" +
+                                            "<AvgTotalCost>" + XmlText(pICountItem.AvgTotalCost) + "</AvgTotalCost>" +
+                                            "<BarCode>" + XmlText(pICountItem.BarCode) + "</BarCode>" +
+                                            "<BaseUnitID>" + XmlText(pICountItem.BaseUnitID) + "</BaseUnitID>" +
+                                            "<BatchNo>" + XmlText(pICountItem.BatchNo) + "</BatchNo>" +
+                                            "<BinCode>" + XmlText(pICountItem.BinCode) + "</BinCode>" +
+                                            "<Cost>" + XmlText(pICountItem.Cost) + "</Cost>" +
+                                            "<CountedQty>" + XmlText(pICountItem.CountedQty) + "</CountedQty>" +
+                                            "<CountQty>" + XmlText(pICountItem.CountQty) + "</CountQty>" +
+                                            "<CountTotalCost>" + XmlText(pICountItem.CountTotalCost) + "</CountTotalCost>" +
+                                            "<CpnyID>" + XmlText(pICountItem.CpnyID) + "</CpnyID>" +
+                                            "<Descr>" + XmlText(pICountItem.Descr) + "</Descr>" +
+                                            "<ExpireDate>" + XmlText(pICountItem.ExpireDate) + "</ExpireDate>" +
+                                            "<InvtID>" + XmlText(pICountItem.InvtID) + "</InvtID>" +
+                                            "<ItemNo>" + XmlText(pICountItem.ItemNo) + "</ItemNo>" +
+                                            "<MaterialType>" + XmlText(pICountItem.MaterialType) + "</MaterialType>" +
+                                            "<MaterialTypeName>" + XmlText(pICountItem.MaterialTypeName) + "</MaterialTypeName>" +
+                                            "<PICountItemID>" + XmlText(pICountItem.PICountItemID) + "</PICountItemID>" +
+                                            "<PICountNo>" + XmlText(pICountItem.PICountNo) + "</PICountNo>" +
+                                            "<PIItemNo>" + XmlText(pICountItem.PIItemNo) + "</PIItemNo>" +
+                                            "<QtyPerUnit>" + XmlText(pICountItem.QtyPerUnit) + "</QtyPerUnit>" +
+                                            "<ReasonTypeDescr>" + XmlText(pICountItem.ReasonTypeDescr) + "</ReasonTypeDescr>" +
+                                            "<ReasonTypeID>" + XmlText(pICountItem.ReasonTypeID) + "</ReasonTypeID>" +
+                                            "<RowStatus>" + XmlText(pICountItem.RowStatus) + "</RowStatus>" +
+                                            "<Status>" + XmlText(pICountItem.Status) + "</Status>" +
+                                            "<UnitID>" + XmlText(pICountItem.UnitID) + "</UnitID>" +
+                                            "<UnitQty>" + XmlText(pICountItem.UnitQty) + "</UnitQty>" +
+                                            "<VarianceQty>" + XmlText(pICountItem.VarianceQty) + "</VarianceQty>" +
+                                            "<VarianceTotalCost>" + XmlText(pICountItem.VarianceTotalCost) + "</VarianceTotalCost>" +
                                         "</BusinessObject>" +
                                   "</DataSet>";
 
@@ -479,11 +481,12 @@ namespace inPICountService
 
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
                 string strData = "<DataSet><BusinessObject>" +
                               "<FieldName>BarCode</FieldName>" +
-                              "<Value>" + pBarCode + "</Value>" +
+                              "<Value>" + XmlText(pBarCode) + "</Value>" +
                                      "</BusinessObject>" +
                            "</DataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
@@ -509,7 +512,7 @@ namespace inPICountService
                     }
                     else
                     {
-                        strJson2 = GetJSONString(dataSet.Tables[1]).Substring(1, GetJSONString(dataSet.Tables[1]).Length - 3) + "[]]";
+                        strJson2 = GetJSONString(dataSet.Tables[1]).Substring(1, GetJSONString(dataSet.Tables[1]).Length - 3) + "]}";
                     }
                     strJson2 = strJson2.Substring(0, strJson2.Length - 1);
                     Context.Response.Write(strJson + "," + strJson2 + "}");
@@ -550,6 +553,7 @@ namespace inPICountService
 
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
                 string strData = @"<NewDataSet>
@@ -575,13 +579,13 @@ namespace inPICountService
                                       </BusinessObject>
                                       <BusinessObject>
                                         <FieldName>EndDate</FieldName>
-                                        <Value>2018.10.02</Value>
+                                        <Value>" + DateTime.Today.ToString("yyyy.MM.dd") + @"</Value>
                                       </BusinessObject>
                                       <BusinessObject>
                                         <FieldName>BeginDate</FieldName>
-                                        <Value>2018.01.01</Value>
+                                        <Value>" + DateTime.Today.ToString("yyyy.01.01") + @"</Value>
                                       </BusinessObject>
-                                    <Permission><ScreenID>IS00026</ScreenID><UserID>" + pName + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
+                                    <Permission><ScreenID>IS00026</ScreenID><UserID>" + XmlText(pName) + "</UserID><CpnyID>BODI</CpnyID></Permission></NewDataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
                 command = connection.CreateCommand();
 
@@ -605,7 +609,7 @@ namespace inPICountService
                     }
                     else
                     {
-                        strJson2 = GetJSONString(dataSet.Tables[1]).Substring(1, GetJSONString(dataSet.Tables[1]).Length - 3) + "[]]";
+                        strJson2 = GetJSONString(dataSet.Tables[1]).Substring(1, GetJSONString(dataSet.Tables[1]).Length - 3) + "]}";
                     }
                     strJson2 = strJson2.Substring(0, strJson2.Length - 1);
                     Context.Response.Write(strJson + "," + strJson2 + "}");
@@ -647,16 +651,17 @@ namespace inPICountService
 
                 Context.Response.Clear();
                 Context.Response.ContentType = "application/json";
+                CheckUserLogin(pName, pPassword);
                 connection.Open();
                 isConnected = true;
                 string strData = @"<NewDataSet>
                                       <BusinessObject>
                                         <FieldName>ContractNo</FieldName>
-                                        <Value>"+pContractNo+@"</Value>
+                                        <Value>"+XmlText(pContractNo)+@"</Value>
                                       </BusinessObject>
                                       <BusinessObject>
                                         <FieldName>Status</FieldName>
-                                        <Value>"+pStatus+@"</Value>
+                                        <Value>"+XmlText(pStatus)+@"</Value>
                                       </BusinessObject>
                                   </NewDataSet>";
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();

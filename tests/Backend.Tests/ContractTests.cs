@@ -42,7 +42,7 @@ namespace Backend.Tests
         [Fact]
         public void ValidContractIsSavedWithItsItems()
         {
-            string contractNo = Data(Call("Contract_ModifyContract", ("json", NewContract)))[0].GetProperty("ContractNo").GetString();
+            string contractNo = Data(Call("Contract_ModifyContract", ("json", Edit(NewContract, "isContractItem", "ContractNo", null))))[0].GetProperty("ContractNo").GetString();
             JsonElement saved = Data(Call("Contract_GetContract", ("ContractNo", contractNo)));
             Assert.Equal("201812", saved.GetProperty("isContract")[0].GetProperty("PerPost").GetString());
             Assert.Equal(new[] { "JTDBR32E720012345" }, Column(saved.GetProperty("isContractItem"), "n02"));

@@ -9,21 +9,22 @@ namespace Backend.Tests
     /// <summary>Jobs 13, 14, 16, 17, 18 and 19: timesheets, finger requests, payroll and the main menu.</summary>
     public class TimesheetTests
     {
-        static JsonElement Month(string user, string month, string begin = "", string end = "") =>
-            Data(Call("getTsTimeSummaryMonth", ("pName", user), ("pPassword", ""), ("pMonth", month), ("pYear", "2025"), ("EndDate", end), ("BeginDate", begin)));
+        static JsonElement Month(string token, string month, string begin = "", string end = "") =>
+            Data(Get("getTsTimeSummaryMonth", ("token", token), ("pName", "ADMIN"), ("pPassword", ""), ("pMonth", month), ("pYear", "2025"), ("EndDate", end), ("BeginDate", begin)));
 
         [Fact]
-        public void MonthTimesheetListsTheUsersDaysOfThatMonth()
+        public void MonthTimesheetListsTheSignedInUsersDaysOfThatMonth()
         {
-            Assert.Equal(new[] { "2025.03.03", "2025.03.04", "2025.03.05" }, Column(Month("ADMIN", "3").GetProperty("Table1"), "SheetDate"));
-            Assert.Equal(2, Month("USER2", "3").GetProperty("Table1").GetArrayLength());
-            Assert.Equal(0, Month("ADMIN", "6").GetProperty("Table1").GetArrayLength());
+            Assert.Equal(new[] { "2025.03.03", "2025.03.04", "2025.03.05" }, Column(Month(Token, "3").GetProperty("Table1"), "SheetDate"));
+            string user2 = Login("USER2", "user2pass").GetProperty("retData").GetProperty("UserProfile").GetProperty("Token").GetString();
+            Assert.Equal(2, Month(user2, "3").GetProperty("Table1").GetArrayLength());
+            Assert.Equal(0, Month(Token, "6").GetProperty("Table1").GetArrayLength());
         }
 
         [Fact]
         public void GivenDatesOverrideTheMonth()
         {
-            Assert.Equal(new[] { "2025.03.04", "2025.03.05" }, Column(Month("ADMIN", "4", "2025.03.04", "2025.03.31").GetProperty("Table1"), "SheetDate"));
+            Assert.Equal(new[] { "2025.03.04", "2025.03.05" }, Column(Month(Token, "4", "2025.03.04", "2025.03.31").GetProperty("Table1"), "SheetDate"));
         }
 
         [Fact]
@@ -34,9 +35,11 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void WorkdayTimesheetAnswersTheDetailRowsOfTheMonth()
+        public void WorkdayTimesheetAnswersTheSummaryAndDetailRowsOfTheMonth()
         {
-            JsonElement rows = Get("getTsTimeSummaryWorkDay", ("pName", "ADMIN"), ("pPassword", ""), ("pMonth", "Mar"), ("pYear", "2025"));
+            JsonElement month = Get("getTsTimeSummaryWorkDay", ("pName", "ADMIN"), ("pPassword", "admin123"), ("pMonth", "Mar"), ("pYear", "2025"));
+            Assert.Equal("3", month.GetProperty("TimeSheetSummary1")[0].GetProperty("AllWorkDay").GetString());
+            JsonElement rows = month.GetProperty("TimeSheetDtl1");
             Assert.Equal(3, rows.GetArrayLength());
             Assert.StartsWith("2025.03.03 - ", rows[0].GetProperty("SheetDate").GetString());
         }
@@ -44,8 +47,8 @@ namespace Backend.Tests
         [Fact]
         public void CheckTimesAreThoseOfTheEmployee()
         {
-            JsonElement e1 = Get("CheckOutInFinger", ("pName", "ADMIN"), ("pPassword", ""), ("pEmpCode", "E001"));
-            JsonElement e2 = Get("CheckOutInFinger", ("pName", "ADMIN"), ("pPassword", ""), ("pEmpCode", "E002"));
+            JsonElement e1 = Get("CheckOutInFinger", ("pName", "ADMIN"), ("pPassword", "admin123"), ("pEmpCode", "E001"));
+            JsonElement e2 = Get("CheckOutInFinger", ("pName", "ADMIN"), ("pPassword", "admin123"), ("pEmpCode", "E002"));
             Assert.Equal("08h 52m", e1.GetProperty("CheckIn").GetString());
             Assert.Equal("08h 59m", e2.GetProperty("CheckIn").GetString());
         }
@@ -53,11 +56,12 @@ namespace Backend.Tests
         [Fact]
         public void PayrollGivesEachFieldsValueForTheEmployeeAndMonth()
         {
-            JsonElement rows = Get("getPrCalcList", ("pDepartmentID", ""), ("pPropertyID", ""), ("pEmpCode", "E002"), ("pMonth", "Apr"), ("pYear", "2025")).GetProperty("Payroll");
+            JsonElement rows = Call("getPrCalcList", ("pDepartmentID", ""), ("pPropertyID", ""), ("pEmpCode", "E002"), ("pMonth", "Apr"), ("pYear", "2025")).GetProperty("Payroll");
             JsonElement net = rows.EnumerateArray().Single(r => r.GetProperty("FieldName").GetString() == "NetSalary");
             Assert.Equal("1383995.46", net.GetProperty("CurValue").GetString());
             Assert.Equal(8, rows.GetArrayLength());
-            Assert.Equal("Failed", Get("getPrCalcList", ("pDepartmentID", ""), ("pPropertyID", ""), ("pEmpCode", "E002"), ("pMonth", "Jun"), ("pYear", "2025")).GetProperty("Payroll")[0].GetProperty("FieldName").GetString());
+            Assert.Equal("Failed", Call("getPrCalcList", ("pDepartmentID", ""), ("pPropertyID", ""), ("pEmpCode", "E002"), ("pMonth", "Jun"), ("pYear", "2025")).GetProperty("Payroll")[0].GetProperty("FieldName").GetString());
+            Refused(Get("getPrCalcList", ("token", ""), ("pDepartmentID", ""), ("pPropertyID", ""), ("pEmpCode", "E002"), ("pMonth", "Apr"), ("pYear", "2025")), "Дахин нэвтэрнэ үү.");
         }
 
         [Fact]
@@ -82,15 +86,17 @@ namespace Backend.Tests
             Assert.Contains("AF0001", Open());
             Assert.Contains("AF0002", Open());
             JsonElement first = Request("AF0001");
-            Data(Call("getTsTimeFingerConfirm", ("pName", "ADMIN"), ("pEmpCode", "E002"), ("pSheetdate", first.GetProperty("SheetDate").GetString()), ("pLast", first.GetProperty("RegDate").GetString())));
+            Data(Call("getTsTimeFingerConfirm", ("pName", "USER2"), ("pEmpCode", "E002"), ("pSheetdate", first.GetProperty("SheetDate").GetString()), ("pLast", first.GetProperty("RegDate").GetString())));
             JsonElement second = Request("AF0002");
-            Data(Call("getTsTimeFingerDeny", ("pName", "ADMIN"), ("pEmpCode", "E001"), ("pSheetdate", second.GetProperty("SheetDate").GetString()), ("pLast", second.GetProperty("RegDate").GetString()), ("pReason", "Баримтгүй")));
+            Data(Call("getTsTimeFingerDeny", ("pName", "ADMIN"), ("pEmpCode", "E001"), ("pSheetdate", second.GetProperty("SheetDate").GetString()), ("pLast", second.GetProperty("RegDate").GetString()), ("pReason", "Баримт & тайлбаргүй")));
 
             Assert.DoesNotContain("AF0001", Open());
             Assert.DoesNotContain("AF0002", Open());
-            var history = History().EnumerateArray().ToDictionary(r => r.GetProperty("AcceptFingerNo").GetString(), r => r.GetProperty("StatusName").GetString());
-            Assert.Equal("Зөвшөөрсөн", history["AF0001"]);
-            Assert.Equal("Татгалзсан", history["AF0002"]);
+            var history = History().EnumerateArray().ToDictionary(r => r.GetProperty("AcceptFingerNo").GetString());
+            Assert.Equal("Зөвшөөрсөн", history["AF0001"].GetProperty("StatusName").GetString());
+            Assert.Equal("ADMIN", history["AF0001"].GetProperty("ConfirmUserID").GetString());
+            Assert.Equal("Татгалзсан", history["AF0002"].GetProperty("StatusName").GetString());
+            Assert.Equal("Баримт & тайлбаргүй", history["AF0002"].GetProperty("DenyReason").GetString());
         }
     }
 }

@@ -381,6 +381,15 @@ INSERT INTO isContract VALUES
   '1', '2', 'INS1', '201810', '', 'BODI', 'Bat Dorj'),
  ('S000007', 'N', '2018.11.05', '5012345', 'A001', 'E001', '01', 'MNT', '2002', '2018.11.05', '2019.11.04', '12', 'V',
   '1', '1', 'INS1', '201811', '', 'BODI', 'Bat Dorj');
+-- Contracts and sheets of this year, which the mobile lists show.
+INSERT INTO isContract SELECT 'C000004', 'Y', y, '6012345', 'A002', 'E001', '02', 'MNT', '0307', y, '', '12', 'H', '1', '1',
+  'INS1', '', '', 'BODI', 'Bat Dorj' FROM (SELECT strftime('%Y.%m.%d', 'now', 'localtime', 'start of year') AS y)
+ UNION ALL SELECT 'C000005', 'Y', t, '5012345', 'A001', 'E002', '01', 'MNT', '0105', t, '', '12', 'C', '1', '1',
+  'INS1', '', '', 'BODI', 'Saraa Bold' FROM (SELECT strftime('%Y.%m.%d', 'now', 'localtime') AS t)
+ UNION ALL SELECT 'S000008', 'N', y, '5012345', 'A001', 'E001', '01', 'MNT', '0105', y, '', '12', 'C', '1', '1',
+  'INS1', '', '', 'BODI', 'Bat Dorj' FROM (SELECT strftime('%Y.%m.%d', 'now', 'localtime', 'start of year') AS y)
+ UNION ALL SELECT 'S000009', 'N', t, '6012345', 'A002', 'E002', '02', 'MNT', '0307', t, '', '12', 'H', '1', '1',
+  'INS1', '', '', 'BODI', 'Saraa Bold' FROM (SELECT strftime('%Y.%m.%d', 'now', 'localtime') AS t);
 
 CREATE TABLE isContractItem (ContractItemNo TEXT PRIMARY KEY, ContractNo TEXT, ProductID TEXT, SheetNo TEXT,
  SheetDate TEXT, BeginDate TEXT, EndDate TEXT, ActualAmt TEXT, BasePremiumAmt TEXT, PremiumAmt TEXT,
@@ -430,16 +439,16 @@ INSERT INTO isContractPayment VALUES
  ('S000004', '1', '2018.08.15', '95000'),
  ('S000005', '1', '2018.09.03', '81000');
 
--- Indemnity cases. Status: isIndemnity_Status constants.
+-- Indemnity cases (two registered this year). Status: isIndemnity_Status constants.
 CREATE TABLE isIndemnity (IndemnityNo TEXT, ContractNo TEXT, SheetNo TEXT, CaseNo TEXT, CaseDate TEXT,
  IndemRegDate TEXT, RequiredAmt TEXT, CalculateAmt TEXT, SolvedAmt TEXT, ReturnAmt TEXT, HutaamjAmt TEXT,
  EmpCode TEXT, Status TEXT, Reason TEXT, CaseEndSolveDate TEXT, IndemnityReason TEXT, CaseZipCode TEXT);
 INSERT INTO isIndemnity VALUES
  ('I1800001', 'C000001', 'P0105-00001', '201803015', '2018.03.28', '2018.03.30', '4500000', '4200000', '4200000', '0',
   '300000', 'E001', 'S', '', '2018.04.20', 'Зам тээврийн осол', '14'),
- ('I1800002', 'S000001', 'P0105-00006', '201806007', '2018.06.10', '2018.06.12', '800000', '750000', '0', '0',
+ ('I1800002', 'S000001', 'P0105-00006', '201806007', '2018.06.10', strftime('%Y.%m.%d', 'now', 'localtime', 'start of year'), '800000', '750000', '0', '0',
   '50000', 'E002', 'R', '', '', 'Салхины шил хагарсан', '14'),
- ('I1800003', 'C000002', 'P0307-00003', '201809021', '2018.09.05', '2018.09.07', '12000000', '0', '0', '0',
+ ('I1800003', 'C000002', 'P0307-00003', '201809021', '2018.09.05', strftime('%Y.%m.%d', 'now', 'localtime'), '12000000', '0', '0', '0',
   '0', 'E001', 'N', '', '', 'Усны шугам гоожсон', '14');
 
 -- Travel insurance (GZD) rate table and per-company setup.
