@@ -16,6 +16,8 @@ namespace Backend.Tests
         [Fact]
         public void ContractStatusUpdateIsSaved()
         {
+            Assert.Equal("LoginFailed", Get("getInInsuranceInfo", ("pName", "ADMIN"), ("pPassword", "wrong")).GetProperty("InsuranceEntity")[0].GetProperty("ContractNo").GetString());
+            Get("Update_InsuranceStatus", ("pName", "ADMIN"), ("pPassword", "wrong"), ("pContractNo", "C000004"), ("pStatus", "V"));
             Assert.Equal(new[] { "C000004", "C000005" }, Column(Contracts().GetProperty("InsuranceEntity"), "ContractNo"));
             Assert.True(Contracts().GetProperty("ContractStatus").GetArrayLength() > 1);
             JsonElement done = Get("Update_InsuranceStatus", ("pName", "ADMIN"), ("pPassword", "admin123"), ("pContractNo", "C000005"), ("pStatus", "B"));
@@ -30,6 +32,7 @@ namespace Backend.Tests
         {
             JsonElement sheets = Get("getIsContractSheetInfo", ("pName", "ADMIN"), ("pPassword", "admin123")).GetProperty("InsuranceEntity");
             Assert.Equal(new[] { "S000008", "S000009" }, Column(sheets, "ContractNo"));
+            Assert.Equal("LoginFailed", Get("getIsContractSheetInfo", ("pName", "ADMIN"), ("pPassword", "wrong")).GetProperty("InsuranceEntity")[0].GetProperty("ContractNo").GetString());
         }
 
         [Fact]
@@ -38,6 +41,7 @@ namespace Backend.Tests
             JsonElement list = Get("getIsIndemnityInfo", ("pName", "ADMIN"), ("pPassword", "admin123"));
             Assert.Equal(new[] { "I1800002", "I1800003" }, Column(list.GetProperty("IndemnityEntity"), "IndemnityNo"));
             Assert.Equal(3, list.GetProperty("IndVoidReason").GetArrayLength());
+            Get("Update_IndemnityStatus", ("pName", "ADMIN"), ("pPassword", "wrong"), ("pIndemnityNo", "I1800002"), ("pStatus", "S"), ("pReason", ""));
             Get("Update_IndemnityStatus", ("pName", "ADMIN"), ("pPassword", "admin123"), ("pIndemnityNo", "I1800003"), ("pStatus", "R"), ("pReason", "Баримт & зураг дутуу"));
             JsonElement after = Get("getIsIndemnityInfo", ("pName", "ADMIN"), ("pPassword", "admin123")).GetProperty("IndemnityEntity");
             Assert.Equal(Status(after, "IndemnityNo", "I1800002"), Status(after, "IndemnityNo", "I1800003"));
