@@ -35,29 +35,4 @@ namespace inPICountService
         public string VarianceQty { get; set; }
         public string VarianceTotalCost { get; set; }
     }
-
-    /// <summary>
-    /// The error message GetJSONString answers: { Message = { retType, retDesc } }.
-    /// </summary>
-    public class c<T1, T2>
-    {
-        public T1 retType { get; set; }
-        public T2 retDesc { get; set; }
-
-        public c(T1 retType, T2 retDesc)
-        {
-            this.retType = retType;
-            this.retDesc = retDesc;
-        }
-    }
-
-    public class d<T>
-    {
-        public T Message { get; set; }
-
-        public d(T message)
-        {
-            Message = message;
-        }
-    }
 }

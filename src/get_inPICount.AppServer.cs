@@ -523,8 +523,8 @@ namespace inPICountService
             }
             catch (Exception ex)
             {
-                c<string, string> m = new c<string, string>("103", ex.ToString());
-                return resultJson.Serialize(new d<c<string, string>>(m));
+                var m = new { retType = "103", retDesc = ex.ToString() };
+                return resultJson.Serialize(new { Message = m });
             }
 
         }
