@@ -102,7 +102,7 @@ namespace inPICountService
             if (strConnRes == "")
             {
                 //Calling authentication
-                CResult _result = new CUserAccess((CGlobals)_globals).Login(_globals.ProgID, _globals.CompanyID, _globals.LoggedTerminal.SiteID, _globals.LoggedTerminal.TerminalNo, _globals.SystemDate, uname, pass, _globals.ConnectionMode);
+                CResult _result = new CUserAccess(_globals).Login(_globals.ProgID, _globals.CompanyID, _globals.LoggedTerminal.SiteID, _globals.LoggedTerminal.TerminalNo, _globals.SystemDate, uname, pass, _globals.ConnectionMode);
                 if (_result.retType != 0)
                 {
                     return _result.retDesc;
@@ -119,7 +119,7 @@ namespace inPICountService
                 _globals.Remote.IsLogged = true;
 
                 //System user details
-                _result = new CSysUserCont((CGlobals)_globals).GetEntity(_globals.UserID);
+                _result = new CSysUserCont(_globals).GetEntity(_globals.UserID);
                 if (_result.retType != 0)
                 {
                     return _result.retDesc;
@@ -494,8 +494,7 @@ namespace inPICountService
         {
             try
             {
-                DataTable dt = new DataTable();
-                dt = table;
+                DataTable dt = table;
                 StringBuilder sb = new StringBuilder(dt.Columns.Count * 5);
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {

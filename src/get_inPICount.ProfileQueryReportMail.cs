@@ -32,7 +32,7 @@ namespace inPICountService {
                 if (CheckLogin(token, out pG))
                 {
                     // JSON -> XML
-                    XDocument xDoc = JsonConvert.DeserializeXNode(@json, "NewDataSet");
+                    XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
 
                     // JSON oor irsen ProfileType хүртэл байгаа эсэхийг шалгана.
                     XElement xBusinessObject = xDoc.Root.Element("BusinessObject");
@@ -465,7 +465,7 @@ namespace inPICountService {
             try
             {
                 // JSON -> XML
-                XDocument xDoc = JsonConvert.DeserializeXNode(@json, "NewDataSet");
+                XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
 
                 XElement xElementQueryID = xDoc.Root.Element("QueryID");
                 XElement xElementModuleID = xDoc.Root.Element("ModuleID");
@@ -507,7 +507,7 @@ namespace inPICountService {
             try
             {
                 // JSON -> XML
-                XDocument xDoc = JsonConvert.DeserializeXNode(@json, "NewDataSet");
+                XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
 
                 XElement xElementReportID = xDoc.Root.Element("ReportID");
                 XElement xElementSuffix = xDoc.Root.Element("Suffix");
@@ -723,9 +723,8 @@ namespace inPICountService {
             {
                 string loginPassNewStr = "";
                 CSysUserDC cSysUserDC = new CSysUserDC();
-                CResult rt = new CResult();
                 CConnInfo pConn = new CConnInfo();
-                rt = cSysUserDC.EncryptPass(pConn, loginPassNew);
+                CResult rt = cSysUserDC.EncryptPass(pConn, loginPassNew);
                 if (rt.retType == 0)
                     loginPassNewStr = rt.retData.ToString();
                 else

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Web;
 using System.Web.Services;
 using System.Web.UI;
-using inPICountService;
 using Infinity.Shared.C.Globals;
 using Shared.Library;
 using Newtonsoft.Json;
@@ -220,9 +219,7 @@ namespace inPICountService
                 string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><VendID>" + XmlText(pVendID) + "</VendID><BeginDate>" + XmlText(pBDate) + "</BeginDate><EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
 
-                SqlDataAdapter da;
-
-                da = new SqlDataAdapter();
+                SqlDataAdapter da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_Dashboard_WebService @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
@@ -297,8 +294,7 @@ namespace inPICountService
                         return;
                     }
 
-                    DataSet ds = new DataSet();
-                    ds = (wResult.retData as DataSet);
+                    DataSet ds = wResult.retData as DataSet;
                     ds.Tables[0].TableName = "table1";
                     ds.Tables[1].TableName = "table2";
                     ds.Tables[2].TableName = "table3";
@@ -342,9 +338,7 @@ namespace inPICountService
                 string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><PReturnNo>" + XmlText(pPReturnNo) + "</PReturnNo></BusinessObject></NewDataSet>";
 
 
-                SqlDataAdapter da;
-
-                da = new SqlDataAdapter();
+                SqlDataAdapter da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_wsPurchaseReturn_WebService @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
@@ -407,9 +401,7 @@ namespace inPICountService
                 string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><TarifPaymentNo>" + XmlText(pTarifPaymentNo) + "</TarifPaymentNo></BusinessObject></NewDataSet>";
 
 
-                SqlDataAdapter da;
-
-                da = new SqlDataAdapter();
+                SqlDataAdapter da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_cmTarifPaymentItem_WebService @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
@@ -470,9 +462,7 @@ namespace inPICountService
                 string data = "<NewDataSet><BusinessObject><UserID>" + XmlText(wGlobalsERP.UserID) + "</UserID><VendID>" + XmlText(pVendID) + "</VendID><BeginDate>" + XmlText(pBDate) + "</BeginDate><EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
 
-                SqlDataAdapter da;
-
-                da = new SqlDataAdapter();
+                SqlDataAdapter da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_cmTarifPayment_WebService @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
@@ -545,9 +535,7 @@ namespace inPICountService
                     "<BeginDate>" + XmlText(pBDate) + "</BeginDate>" +
                     "<EndDate>" + XmlText(pEDate) + "</EndDate></BusinessObject></NewDataSet>";
 
-                SqlDataAdapter da;
-
-                da = new SqlDataAdapter();
+                SqlDataAdapter da = new SqlDataAdapter();
                 this.command = this.connection.CreateCommand();
                 this.command.CommandText = "USE [InfinityERP] EXEC uspws_SEL_InvtBalance_WebServiceByInvt @pData,0,''";
                 this.command.Parameters.Add("@pData", SqlDbType.NVarChar, -1).Value = data;
@@ -812,7 +800,7 @@ namespace inPICountService
                 if (CheckLogin(token, out wGlobalsERP))
                 {
                     string query = "<NewDataSet><Table><UserID>" + XmlText(pName) + "</UserID></Table></NewDataSet>";
-                    CResult wResult = ExecuteQuery(token, "HR_AcceptFinger_History", "SM", query.ToString(), "");
+                    CResult wResult = ExecuteQuery(token, "HR_AcceptFinger_History", "SM", query, "");
 
                     if (wResult.retType != 0)
                     {

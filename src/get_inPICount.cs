@@ -504,7 +504,7 @@ namespace inPICountService
                 {
 
                     string strJson = GetJSONString(dataSet.Tables[0]);
-                    strJson = GetJSONString(dataSet.Tables[0]).Substring(0, GetJSONString(dataSet.Tables[0]).Length - 1);
+                    strJson = strJson.Substring(0, strJson.Length - 1);
                     string strJson2 = "";
                     if (dataSet.Tables[1].Rows.Count > 0)
                     {
@@ -601,7 +601,7 @@ namespace inPICountService
                 {
 
                     string strJson = GetJSONString(dataSet.Tables[0]);
-                    strJson = GetJSONString(dataSet.Tables[0]).Substring(0, GetJSONString(dataSet.Tables[0]).Length - 1);
+                    strJson = strJson.Substring(0, strJson.Length - 1);
                     string strJson2 = "";
                     if (dataSet.Tables[1].Rows.Count > 0)
                     {
