@@ -256,7 +256,7 @@ namespace inPICountService
         /// Returns null after the failure has already been sent, so callers must return at once
         /// without sending anything more.
         /// </summary>
-        DataTable GetProductPropery(string token, object ProductID, string ShowType)
+        DataTable GetProductProperty(string token, object ProductID, string ShowType)
         {
             CResult _result = ExecuteQuery(token, "IS_021", "SM",
                     "<NewDataSet><Product><ProductID>" + SecurityElement.Escape(Convert.ToString(ProductID)) + "</ProductID><ShowType>" + ShowType + "</ShowType></Product></NewDataSet>");
@@ -363,7 +363,7 @@ namespace inPICountService
 
                 // A null product ID throws on Trim and is reported through the catch.
                 if (ProductID.Trim() == "") { SendError(int.MaxValue, "Бүтээгдэхүүн оруулна уу."); return; }
-                DataTable dtProductProperty = GetProductPropery(token, ProductID, "C");
+                DataTable dtProductProperty = GetProductProperty(token, ProductID, "C");
                 if (dtProductProperty == null) { return; }
                 dsData.Tables.Add(dtProductProperty);
 
@@ -435,7 +435,7 @@ namespace inPICountService
 
                 if (dtHeader.Rows.Count > 0)
                 {
-                    dtHeader = GetProductPropery(token, dtHeader.Rows[0]["ProductID"], "C");
+                    dtHeader = GetProductProperty(token, dtHeader.Rows[0]["ProductID"], "C");
                     if (dtHeader == null) { return; }
                     dsData.Tables.Add(dtHeader);
                 }
@@ -554,8 +554,8 @@ namespace inPICountService
                 #region Fill default values
                 // The period is filled from the company record before saving. If this lookup fails
                 // or returns nothing, the value sent by the client is kept and validation goes on.
-                string mss_sp = "<NewDataSet><BusinessObject><FieldName>CpnyID</FieldName><Value><![CDATA[" + _globals.CompanyID + "]]></Value></BusinessObject></NewDataSet>";
-                CResult result = ExecuteQuery(token, "GL_026", "GL", mss_sp);
+                string companyXml = "<NewDataSet><BusinessObject><FieldName>CpnyID</FieldName><Value><![CDATA[" + _globals.CompanyID + "]]></Value></BusinessObject></NewDataSet>";
+                CResult result = ExecuteQuery(token, "GL_026", "GL", companyXml);
                 if (result.retType == ResultType.Success)
                 {
                     DataSet dsResult = result.retData as DataSet;
@@ -568,15 +568,15 @@ namespace inPICountService
 
                 // Only inserted or updated items are checked; unchanged and deleted rows skip
                 // every rule below. The sequence is lazy and re-evaluated by each Count.
-                IEnumerable<XElement> mapUI = xContractItems.Where(e => new[] { "I", "U" }.Contains(e.Element("RowStatus").Value));
-                if (mapUI.Any())
+                IEnumerable<XElement> changedItems = xContractItems.Where(e => new[] { "I", "U" }.Contains(e.Element("RowStatus").Value));
+                if (changedItems.Any())
                 {
-                    if (mapUI.Count(e => e.Element("ProductID").Value == "") > 0)
+                    if (changedItems.Count(e => e.Element("ProductID").Value == "") > 0)
                     {
                         SendError(int.MaxValue, "Бүтээгдэхүүн оруулаагүй байна .");
                         return false;
                     }
-                    if (mapUI.Count(e => e.Element("BeginDate").Value == "" || e.Element("EndDate").Value == "") > 0)
+                    if (changedItems.Count(e => e.Element("BeginDate").Value == "" || e.Element("EndDate").Value == "") > 0)
                     {
                         SendError(int.MaxValue, "Гэрээний эхлэх, дуусах огноо бүртгэлгүй байна!");
                         return false;
@@ -584,32 +584,32 @@ namespace inPICountService
                     // Dates are parsed only after the emptiness check above, so an empty date
                     // cannot reach Parse here; an unparsable one ends in the catch and is reported
                     // as its message.
-                    if (mapUI.Count(e => DateTime.Parse(e.Element("BeginDate").Value) > DateTime.Parse(e.Element("EndDate").Value)) > 0)
+                    if (changedItems.Count(e => DateTime.Parse(e.Element("BeginDate").Value) > DateTime.Parse(e.Element("EndDate").Value)) > 0)
                     {
                         SendError(int.MaxValue, "Гэрээний эхлэх огноо нь дуусах огнооноос их байж болохгүй.");
                         return false;
                     }
-                    if (mapUI.Count(e => e.Element("SheetDate").Value == "") > 0)
+                    if (changedItems.Count(e => e.Element("SheetDate").Value == "") > 0)
                     {
                         SendError(int.MaxValue, "Баталгааны огноо бүртгэлгүй байна!");
                         return false;
                     }
                     // Sheet numbers are checked against the first item's product only, so all
                     // changed items are treated as sharing its numbering type.
-                    if (!CheckAutoSheetNo(token, mapUI)) { return false; }
-                    if (mapUI.Count(e => e.Element("PremiumAmt").Value == "") > 0)
+                    if (!CheckAutoSheetNo(token, changedItems)) { return false; }
+                    if (changedItems.Count(e => e.Element("PremiumAmt").Value == "") > 0)
                     {
                         SendError(int.MaxValue, "Зүйлийн нийт хураамж оруулах шаардлагатай.");
                         return false;
                     }
-                    if (mapUI.Count(e => e.Element("ActualAmt").Value == "") > 0)
+                    if (changedItems.Count(e => e.Element("ActualAmt").Value == "") > 0)
                     {
                         SendError(int.MaxValue, "Зүйлийн үнэлгээг оруулах шаардлагатай.");
                         return false;
                     }
                     // Amounts are parsed only after both emptiness checks. Equal premium and
                     // valuation also fail this test.
-                    if (mapUI.Count(e => decimal.Parse(e.Element("PremiumAmt").Value) >= decimal.Parse(e.Element("ActualAmt").Value)) > 0)
+                    if (changedItems.Count(e => decimal.Parse(e.Element("PremiumAmt").Value) >= decimal.Parse(e.Element("ActualAmt").Value)) > 0)
                     {
                         SendError(int.MaxValue, "Зүйлийн нийт хураамж нь үнэлгээнээс их байж болохгүй.");
                         return false;
@@ -617,13 +617,13 @@ namespace inPICountService
                     // Required properties also come from the first changed item's product. Each
                     // required property maps to an item element named "n" plus its PropertyID; an
                     // item lacking that element throws and is reported through the catch.
-                    dtProductProperty = GetProductPropery(token, mapUI.First().Element("ProductID").Value, "C");
+                    dtProductProperty = GetProductProperty(token, changedItems.First().Element("ProductID").Value, "C");
                     if (dtProductProperty == null) { return false; }
                     DataRow[] required = dtProductProperty.Select("isRequired = 'Y'");
                     for (int i = 0; i < required.Length; i++)
                     {
                         DataRow dr = required[i];
-                        if (mapUI.Count(e => e.Element("n" + dr["PropertyID"]).Value == "") > 0)
+                        if (changedItems.Count(e => e.Element("n" + dr["PropertyID"]).Value == "") > 0)
                         {
                             SendError(int.MaxValue, dr["ColumnCaption"] + " баганад мэдээлэл оруулна уу!");
                             return false;
@@ -659,7 +659,7 @@ namespace inPICountService
                 if (ProductID.Trim() == "") { SendError(int.MaxValue, "Бүтээгдэхүүн оруулна уу."); return; }
                 // The sheet screen asks for properties with ShowType "S"; the contract screen uses
                 // "C".
-                DataTable dtProductProperty = GetProductPropery(token, ProductID, "S");
+                DataTable dtProductProperty = GetProductProperty(token, ProductID, "S");
                 if (dtProductProperty == null) { return; }
                 dsData.Tables.Add(dtProductProperty);
 
@@ -715,7 +715,7 @@ namespace inPICountService
 
                 if (dtHeader.Rows.Count > 0)
                 {
-                    dtHeader = GetProductPropery(token, dtHeader.Rows[0]["ProductID"], "S");
+                    dtHeader = GetProductProperty(token, dtHeader.Rows[0]["ProductID"], "S");
                     if (dtHeader == null) { return; }
                     dsData.Tables.Add(dtHeader);
                 }

@@ -28,8 +28,8 @@ namespace inPICountService {
         {
             try
             {
-                CGlobalsERP pG;
-                if (CheckLogin(token, out pG))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     // JSON -> XML
                     XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
@@ -360,7 +360,7 @@ namespace inPICountService {
                         }
 
                     }
-                    xBusinessObject.Add(new XElement("LastUserName", pG.LoggedSysuser.UserName));
+                    xBusinessObject.Add(new XElement("LastUserName", _globals.LoggedSysuser.UserName));
 
                     //XML Хоосолсныг устгана.
                     xDoc.Descendants().Where(e => e.IsEmpty).Remove();
@@ -448,15 +448,15 @@ namespace inPICountService {
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = true)]
         public void Get_Report(string key)
         {
-            byte[] cheatText = (byte[])System.Web.HttpRuntime.Cache[key];
+            byte[] fileBytes = (byte[])System.Web.HttpRuntime.Cache[key];
             Context.Response.Clear();
-            if (cheatText == null)
+            if (fileBytes == null)
             {
                 SendError(int.MaxValue, "Мэдээлэл олдсонгүй.");
                 return;
             }
 
-            Context.Response.BinaryWrite(cheatText);
+            Context.Response.BinaryWrite(fileBytes);
         }
         [WebMethod(EnableSession = true)]
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = true)]

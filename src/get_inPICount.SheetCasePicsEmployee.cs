@@ -23,8 +23,8 @@ namespace inPICountService
         {
             try
             {
-                CGlobalsERP _ck;
-                if (CheckLogin(token, out _ck))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
                     XElement xContract = xDoc.Root.Element("isContract");
@@ -53,11 +53,11 @@ namespace inPICountService
                         xContract.Element("RowStatus").Value = "U";
                         xContractItem.Element("RowStatus").Value = "U";
                     }
-                    xContract.Element("LastUserName").Value = _ck.LoggedSysuser.UserName;
+                    xContract.Element("LastUserName").Value = _globals.LoggedSysuser.UserName;
                     xContract.Element("IPAddress").Value = "";
                     xContract.Element("MACAddress").Value = "";
 
-                    xContractItem.Element("LastUserName").Value = _ck.LoggedSysuser.UserName;
+                    xContractItem.Element("LastUserName").Value = _globals.LoggedSysuser.UserName;
                     xContractItem.Element("IPAddress").Value = "";
                     xContractItem.Element("MACAddress").Value = "";
 
@@ -106,8 +106,8 @@ namespace inPICountService
         {
             try
             {
-                CGlobalsERP _ck;
-                if (CheckLogin(token, out _ck))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     CResult _result = null;
                     XDocument xDoc = JsonConvert.DeserializeXNode(json, "BusinessObject");
@@ -119,7 +119,7 @@ namespace inPICountService
                     string _ReportID = "";
                     string _DataSetXML = "";
                     string _ProductCategoryID = "";
-                    switch (_ck.CompanyID)
+                    switch (_globals.CompanyID)
                     {
                         case "PRACTICAL":
                             _DataSetXML = "<NewDataSet><BusinessObject>" +
@@ -239,18 +239,18 @@ namespace inPICountService
                     SendError(int.MaxValue, "Эхлэх огноо оруулаагүй байна.");
                     return;
                 }
-                DateTime bd1 = DateTime.Parse(item.Element("Value").Value);
+                DateTime beginDate = DateTime.Parse(item.Element("Value").Value);
                 item = businessObject.FirstOrDefault(el => el.Element("FieldName").Value == "EndDate");
                 if (item == null || item.Element("Value").Value == "")
                 {
                     SendError(int.MaxValue, "Дуусах огноо оруулаагүй байна.");
                     return;
                 }
-                DateTime bd2 = DateTime.Parse(item.Element("Value").Value);
+                DateTime endDate = DateTime.Parse(item.Element("Value").Value);
                 // The range limit compares only years and months, so days are ignored. For
                 // example, 2024-01-01 to 2024-04-30 gives |1 - 4| = 3 and passes, while 2024-01-31
                 // to 2024-05-01 gives 4 and is refused. The dates may be given in either order.
-                if (Math.Abs((12 * (bd1.Year - bd2.Year)) + bd1.Month - bd2.Month) > 3)
+                if (Math.Abs((12 * (beginDate.Year - endDate.Year)) + beginDate.Month - endDate.Month) > 3)
                 {
                     SendError(int.MaxValue, "3 сараас урт хугацаагаар харах боломжгүй.");
                     return;
@@ -346,10 +346,10 @@ namespace inPICountService
                     return false;
                 }
 
-                DateTime bd1 = CShared.ToDate(xContract.Element("BeginDate").Value);
-                DateTime bd2 = CShared.ToDate(xContract.Element("EndDate").Value);
+                DateTime beginDate = CShared.ToDate(xContract.Element("BeginDate").Value);
+                DateTime endDate = CShared.ToDate(xContract.Element("EndDate").Value);
 
-                if (bd1 > bd2)
+                if (beginDate > endDate)
                 {
                     SendError(int.MaxValue, "Эхлэх огноо дуусах огнооноос их байж болохгүй.");
                     return false;
@@ -358,7 +358,7 @@ namespace inPICountService
                 // Duration is the month distance between the two dates, ignoring days. For
                 // example, 2024.01.31 to 2024.03.01 gives |12*0 + 1 - 3| = 2. The absolute value
                 // is harmless here because BeginDate <= EndDate has just been checked.
-                xContract.Element("Duration").Value = Math.Abs((12 * (bd1.Year - bd2.Year)) + bd1.Month - bd2.Month).ToString();
+                xContract.Element("Duration").Value = Math.Abs((12 * (beginDate.Year - endDate.Year)) + beginDate.Month - endDate.Month).ToString();
 
                 // The premium must be strictly below the assessed amount. For example, an actual
                 // amount of 1000 allows a premium of at most 999.99.
@@ -423,8 +423,8 @@ namespace inPICountService
         {
             try
             {
-                CGlobalsERP _ck;
-                if (CheckLogin(token, out _ck))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     XDocument xDoc = JsonConvert.DeserializeXNode(json, "NewDataSet");
                     
@@ -449,18 +449,18 @@ namespace inPICountService
                     // the lambda itself.
                     CasePicsAction(token, xCaseNo.Value, (string CasePicsPath) =>
                     {
-                        var arr = xCasePics.ToList();
+                        var pictures = xCasePics.ToList();
                         // The limit counts files already in the case folder plus the new ones, so
                         // the total per case never exceeds 10. For example, 7 existing files and 4
                         // new ones make 11, and the whole batch is refused before anything is
                         // written.
-                        if (Directory.GetFiles(CasePicsPath).Length + arr.Count > 10)
+                        if (Directory.GetFiles(CasePicsPath).Length + pictures.Count > 10)
                         {
                             SendError(int.MaxValue, "10-аас олон файл хадгалах боломжгүй.");
                             return;
                         }
                         //Файл давхардаж байгаа эсэх шалгах
-                        foreach (XElement picture in arr)
+                        foreach (XElement picture in pictures)
                         {
                             string fileName = picture.Element("name").Value;
                             if (!IsInsideFolder(CasePicsPath, Path.Combine(CasePicsPath, fileName)))
@@ -475,7 +475,7 @@ namespace inPICountService
                             }
                         }
                         //Хадгалах
-                        foreach (XElement picture in arr)
+                        foreach (XElement picture in pictures)
                         {
                             string fileName = picture.Element("name").Value;
                             string filepath = Path.Combine(CasePicsPath, fileName);
@@ -504,8 +504,8 @@ namespace inPICountService
         {
             try
             {
-                CGlobalsERP _ck;
-                if (CheckLogin(token, out _ck))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     if (string.IsNullOrEmpty(CaseNo))
                     {
@@ -546,8 +546,8 @@ namespace inPICountService
         {
             try
             {
-                CGlobalsERP _ck;
-                if (CheckLogin(token, out _ck))
+                CGlobalsERP _globals;
+                if (CheckLogin(token, out _globals))
                 {
                     if (string.IsNullOrEmpty(CaseNo))
                     {
@@ -701,10 +701,10 @@ namespace inPICountService
                     // new Uri throws on a value that is not an absolute URI. That exception is
                     // swallowed below and the method returns false. Mono's Uri refuses the bare
                     // root "/" of a local path, so that one is given as the file URI it stands for.
-                    Uri myUri = new Uri(path == "/" ? "file:///" : path);
+                    Uri uri = new Uri(path == "/" ? "file:///" : path);
                     System.Net.IPAddress ipAddress;
                     // IP хаягаар шалгах үед серверээс хариу ирээгүй бол ямар ч холбогдолт хийхгүй.
-                    if (System.Net.IPAddress.TryParse(myUri.Host, out ipAddress) && ping.Send(ipAddress).Status != System.Net.NetworkInformation.IPStatus.Success)
+                    if (System.Net.IPAddress.TryParse(uri.Host, out ipAddress) && ping.Send(ipAddress).Status != System.Net.NetworkInformation.IPStatus.Success)
                     {
                         return false;
                     }
@@ -778,22 +778,22 @@ namespace inPICountService
                     "</BusinessObject></NewDataSet>", "");
                 if (result.retType != 0) { SendResult(result); return; }
 
-                DataSet tmp = result.retData as DataSet;
+                DataSet profile = result.retData as DataSet;
                 // Six result tables are expected in a fixed order, which the names assigned below
                 // follow. Fewer tables are reported as a load error rather than failing on an
                 // index.
-                if (tmp == null || tmp.Tables.Count < 6)
+                if (profile == null || profile.Tables.Count < 6)
                 {
                     SendError(int.MaxValue, "Мэдээллийг татахад алдаа гарлаа.");
                     return;
                 }
 
-                ds.Tables.Add(tmp.Tables[0].DefaultView.ToTable("EmpDtl"));
-                ds.Tables.Add(tmp.Tables[1].DefaultView.ToTable("FamilyMember"));
-                ds.Tables.Add(tmp.Tables[2].DefaultView.ToTable("Education"));
-                ds.Tables.Add(tmp.Tables[3].DefaultView.ToTable("ExperienceHistory"));
-                ds.Tables.Add(tmp.Tables[4].DefaultView.ToTable("LanguageSkill"));
-                ds.Tables.Add(tmp.Tables[5].DefaultView.ToTable("Skill"));
+                ds.Tables.Add(profile.Tables[0].DefaultView.ToTable("EmpDtl"));
+                ds.Tables.Add(profile.Tables[1].DefaultView.ToTable("FamilyMember"));
+                ds.Tables.Add(profile.Tables[2].DefaultView.ToTable("Education"));
+                ds.Tables.Add(profile.Tables[3].DefaultView.ToTable("ExperienceHistory"));
+                ds.Tables.Add(profile.Tables[4].DefaultView.ToTable("LanguageSkill"));
+                ds.Tables.Add(profile.Tables[5].DefaultView.ToTable("Skill"));
 
                 SendData(ds);
             }

@@ -72,10 +72,10 @@ namespace inPICountService
                     {
 
                         BeginDate = pYear + "." + month + ".01";
-                        DateTime yourdate = DateTime.Parse(pYear + "." + month + ".01");
-                        yourdate = yourdate.AddMonths(1);
-                        yourdate = yourdate.AddDays(-1);
-                        EndDate = yourdate.ToString("yyyy.MM.dd");
+                        DateTime lastDay = DateTime.Parse(pYear + "." + month + ".01");
+                        lastDay = lastDay.AddMonths(1);
+                        lastDay = lastDay.AddDays(-1);
+                        EndDate = lastDay.ToString("yyyy.MM.dd");
                     }
 
                     string data = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + XmlText(EndDate) + "</Value></BusinessObject>" +
@@ -163,10 +163,10 @@ namespace inPICountService
                     }
                     string beginDate = pYear + "." + month + ".01";
                     string endDate;
-                    DateTime yourdate = DateTime.Parse(pYear + "." + month + ".01");
-                    yourdate = yourdate.AddMonths(1);
-                    yourdate = yourdate.AddDays(-1);
-                    endDate = yourdate.ToString("yyyy.MM.dd");
+                    DateTime lastDay = DateTime.Parse(pYear + "." + month + ".01");
+                    lastDay = lastDay.AddMonths(1);
+                    lastDay = lastDay.AddDays(-1);
+                    endDate = lastDay.ToString("yyyy.MM.dd");
 
 
                     string data = "<NewDataSet><BusinessObject><FieldName>EndDate</FieldName><Value>" + endDate + "</Value></BusinessObject>" +
@@ -588,12 +588,12 @@ namespace inPICountService
                 if (CheckLogin(token, out wGlobalsERP))
                 {
                     string xml2;
-                    DateTime yourdate = DateTime.Now;
-                    yourdate = yourdate.AddDays(31);
-                    string endDate = yourdate.ToString("yyyy.MM.dd");
-                    yourdate = DateTime.Now;
-                    yourdate = yourdate.AddDays(-31);
-                    string beginDate = yourdate.ToString("yyyy.MM.dd");
+                    DateTime date = DateTime.Now;
+                    date = date.AddDays(31);
+                    string endDate = date.ToString("yyyy.MM.dd");
+                    date = DateTime.Now;
+                    date = date.AddDays(-31);
+                    string beginDate = date.ToString("yyyy.MM.dd");
                     xml2 = "<NewDataSet><Table><SheetDate>" + beginDate + "</SheetDate><SheetDateEnd>" + endDate + "</SheetDateEnd></Table></NewDataSet>";
 
                     CResult wResult = ExecuteStoredProc(token, "HR_AcceptFinger", "SM", xml2, "WEB");
@@ -638,10 +638,10 @@ namespace inPICountService
                         return;
                     }
                     DataSet ds2 = wResult1.retData as DataSet;
-                    string x = "";
+                    string fingerXml = "";
                     if (ds2.Tables[0].Rows.Count > 0)
                     {
-                        x = @"<NewDataSet>
+                        fingerXml = @"<NewDataSet>
                               <hrEmpAcceptFinger>
                                 <isCheck>Y</isCheck>" +
                                 "<EmpCode>" + ds2.Tables[0].Rows[0]["EmpCode"].ToString() + "</EmpCode>" +
@@ -651,15 +651,15 @@ namespace inPICountService
 
                         if (ds2.Tables[0].Rows[0]["IsExcused"].ToString() == "O" || (ds2.Tables[0].Rows[0]["IsExcused"].ToString() == "W" && ds2.Tables[0].Rows[0]["IsFullDay"].ToString() == "N" && ds2.Tables[0].Rows[0]["IsWithWage"].ToString() == "N"))
                         {
-                            x += "<CheckIn>Нөхүүлэхгүй</CheckIn>" +
+                            fingerXml += "<CheckIn>Нөхүүлэхгүй</CheckIn>" +
                                  "<CheckOut>Нөхүүлэхгүй</CheckOut>";
                         }
                         else
                         {
-                            x += "<CheckIn>Нөхүүлнэ</CheckIn>" +
+                            fingerXml += "<CheckIn>Нөхүүлнэ</CheckIn>" +
                                  "<CheckOut>Нөхүүлнэ</CheckOut>";
                         }
-                        x += "<CheckInTime>" + ds2.Tables[0].Rows[0]["CheckInTime"].ToString() + "</CheckInTime>" +
+                        fingerXml += "<CheckInTime>" + ds2.Tables[0].Rows[0]["CheckInTime"].ToString() + "</CheckInTime>" +
                          "<CheckOutTime>" + ds2.Tables[0].Rows[0]["CheckOutTime"].ToString() + "</CheckOutTime>" +
                          "<ReasonDescr>" + XmlText(ds2.Tables[0].Rows[0]["ReasonDescr"]) + "</ReasonDescr>" +
                          "<RegUserID>" + ds2.Tables[0].Rows[0]["RegUserID"].ToString() + "</RegUserID>" +
@@ -683,7 +683,7 @@ namespace inPICountService
                     }
 
 
-                    CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerAllow", "SM", x, "");
+                    CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerAllow", "SM", fingerXml, "");
 
                     if (wResult.retType != 0)
                     {
@@ -740,10 +740,10 @@ namespace inPICountService
                     DataSet ds2 = wResult1.retData as DataSet;
 
 
-                    string x = "";
+                    string fingerXml = "";
                     if (ds2.Tables[0].Rows.Count > 0)
                     {
-                        x = @"<NewDataSet>
+                        fingerXml = @"<NewDataSet>
                               <hrEmpAcceptFinger>
                                 <isCheck>Y</isCheck>" +
                                 "<EmpCode>" + ds2.Tables[0].Rows[0]["EmpCode"].ToString() + "</EmpCode>" +
@@ -769,7 +769,7 @@ namespace inPICountService
                         return;
                     }
 
-                    CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerDeny", "SM", x, "");
+                    CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerDeny", "SM", fingerXml, "");
 
                     if (wResult.retType != 0)
                     {

@@ -56,19 +56,19 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]);
-                    a = GetJSONString(ds.Tables[0]).Substring(0, GetJSONString(ds.Tables[0]).Length - 1);
-                    String b = "";
+                    String strJson = GetJSONString(ds.Tables[0]);
+                    strJson = strJson.Substring(0, strJson.Length - 1);
+                    String strJson2 = "";
                     if (ds.Tables[1].Rows.Count > 0)
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 1);
+                        strJson2 = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 1);
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
+                        strJson2 = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
                     }
-                    b = b.Substring(0, b.Length - 1);
-                    Context.Response.Write(a + "," + b + "}");
+                    strJson2 = strJson2.Substring(0, strJson2.Length - 1);
+                    Context.Response.Write(strJson + "," + strJson2 + "}");
                 }
                 else
                 {
@@ -143,29 +143,29 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]);
-                    a = GetJSONString(ds.Tables[0]).Substring(0, GetJSONString(ds.Tables[0]).Length - 1);
-                    String b = "";
-                    String c = "";
+                    String strJson = GetJSONString(ds.Tables[0]);
+                    strJson = strJson.Substring(0, strJson.Length - 1);
+                    String strJson2 = "";
+                    String strJson3 = "";
                     if (ds.Tables[1].Rows.Count > 0)
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 1);
+                        strJson2 = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 1);
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
+                        strJson2 = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]}";
                     }
                     if (ds.Tables[2].Rows.Count > 0)
                     {
-                        c = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 1);
+                        strJson3 = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 1);
                     }
                     else
                     {
-                        c = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 3) + "]}";
+                        strJson3 = GetJSONString(ds.Tables[2]).Substring(1, GetJSONString(ds.Tables[2]).Length - 3) + "]}";
                     }
-                    b = b.Substring(0, b.Length - 1);
-                    c = c.Substring(0, c.Length - 1);
-                    Context.Response.Write(a + "," + b + "," + c + "}");
+                    strJson2 = strJson2.Substring(0, strJson2.Length - 1);
+                    strJson3 = strJson3.Substring(0, strJson3.Length - 1);
+                    Context.Response.Write(strJson + "," + strJson2 + "," + strJson3 + "}");
                 }
                 else
                 {
@@ -268,9 +268,9 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]).Replace("{\"ContractHistory\" : [", "");
-                    a = a.Substring(0, a.Length - 2);
-                    Context.Response.Write(a);
+                    String strJson = GetJSONString(ds.Tables[0]).Replace("{\"ContractHistory\" : [", "");
+                    strJson = strJson.Substring(0, strJson.Length - 2);
+                    Context.Response.Write(strJson);
                 }
                 else
                 {
@@ -400,18 +400,18 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]);
-                    a = GetJSONString(ds.Tables[0]).Substring(0, GetJSONString(ds.Tables[0]).Length - 1);
-                    String b = "";
+                    String strJson = GetJSONString(ds.Tables[0]);
+                    strJson = strJson.Substring(0, strJson.Length - 1);
+                    String strJson2 = "";
                     if (ds.Tables[1].Rows.Count > 0)
                     {
-                        b = "\"TimeSheetDtl1\" : " + ConvertDataTabletoString(ds.Tables[1]);
+                        strJson2 = "\"TimeSheetDtl1\" : " + ConvertDataTabletoString(ds.Tables[1]);
                     }
                     else
                     {
-                        b = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]";
+                        strJson2 = GetJSONString(ds.Tables[1]).Substring(1, GetJSONString(ds.Tables[1]).Length - 3) + "]";
                     }
-                    Context.Response.Write(a + "," + b + "}");
+                    Context.Response.Write(strJson + "," + strJson2 + "}");
                 }
                 else
                 {
@@ -522,9 +522,9 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]).Replace("{\"CheckTime\" : [", "");
-                    a = a.Substring(0, a.Length - 2);
-                    Context.Response.Write(a);
+                    String strJson = GetJSONString(ds.Tables[0]).Replace("{\"CheckTime\" : [", "");
+                    strJson = strJson.Substring(0, strJson.Length - 2);
+                    Context.Response.Write(strJson);
                 }
                 else
                 {
@@ -632,8 +632,8 @@ namespace inPICountService
 
                 if (Payroll.Rows.Count != 0)
                 {
-                    String a = GetJSONString(Payroll);
-                    Context.Response.Write(a);
+                    String strJson = GetJSONString(Payroll);
+                    Context.Response.Write(strJson);
                 }
                 else
                 {
@@ -677,9 +677,9 @@ namespace inPICountService
 
                 if (ds.Tables[0].Rows.Count != 0)
                 {
-                    String a = GetJSONString(ds.Tables[0]).Replace("{\"MainMenu\" : ", "");
-                    a = a.Substring(0, a.Length - 1);
-                    return a;
+                    String strJson = GetJSONString(ds.Tables[0]).Replace("{\"MainMenu\" : ", "");
+                    strJson = strJson.Substring(0, strJson.Length - 1);
+                    return strJson;
                 }
                 else
                 {
