@@ -103,7 +103,7 @@ namespace inPICountService
             {
                 //Calling authentication
                 CResult _result = new CUserAccess(_globals).Login(_globals.ProgID, _globals.CompanyID, _globals.LoggedTerminal.SiteID, _globals.LoggedTerminal.TerminalNo, _globals.SystemDate, uname, pass, _globals.ConnectionMode);
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     return _result.retDesc;
                 }
@@ -120,7 +120,7 @@ namespace inPICountService
 
                 //System user details
                 _result = new CSysUserCont(_globals).GetEntity(_globals.UserID);
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     return _result.retDesc;
                 }
@@ -302,7 +302,7 @@ namespace inPICountService
             {
 
                 CResult _result = ExecuteQuery(token, "SS_RPT_GetReport", "SM", "<NewDataSet><BusinessObject><ReportID>" + XmlText(ReportID) + "</ReportID></BusinessObject></NewDataSet>");
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     SendResult(_result);
                     return;
@@ -326,7 +326,7 @@ namespace inPICountService
                 string module_id = dsReport.Tables[0].Rows[0]["ModuleName"].ToString();
 
                 _result = ExecuteStoredProc(token, stored_proc, module_id, XmlParam);
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     SendResult(_result);
                     return;
@@ -339,7 +339,7 @@ namespace inPICountService
                     Thread.Sleep(300);
                 }
 
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     SendResult(_result);
                     return;
@@ -376,7 +376,7 @@ namespace inPICountService
                     _result = _globals.Remote.Execute("Infinity.GL.S.Txn", "ComClass", "FileProc", "Sys_Execution", 40, new object[] { "Download", new object[] { FilePath } });
                     Thread.Sleep(300);
                 }
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                 {
                     SendResult(_result);
                     return;
@@ -405,7 +405,7 @@ namespace inPICountService
                 // Screen nemlteg ogno
                 CResult _result = ExecuteStoredProc(token, "uspsm_SEL_smScreenByFormNames", "SM",
                               "<NewDataSet><smScreen><FormNames>" + XmlText(screens[0]) + "</FormNames></smScreen></NewDataSet>");
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                     return _result;
 
                 DataSet ds = _result.retData as DataSet;
@@ -438,7 +438,7 @@ namespace inPICountService
                     Thread.Sleep(300);
                 }
 
-                if (_result.retType != 0)
+                if (_result.retType != ResultType.Success)
                     return _result;
 
                 cPermission = (CPermissions)_result.retData;

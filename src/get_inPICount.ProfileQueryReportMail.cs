@@ -366,7 +366,7 @@ namespace inPICountService {
                     xDoc.Descendants().Where(e => e.IsEmpty).Remove();
 
                     CResult rt = ExecuteQuery(token, "Web_EmpMod", "SM", xDoc.ToString());
-                    if (rt.retType != 0)
+                    if (rt.retType != ResultType.Success)
                     {
                         SendResult(rt);
                         return;
@@ -425,7 +425,7 @@ namespace inPICountService {
             {
                 DataSet ds = new DataSet();
                 CResult rt = GetQueryDetail(token, QueryID);
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -486,7 +486,7 @@ namespace inPICountService {
                 xDoc.Descendants().Where(e => e.IsEmpty).Remove();
 
                 CResult rt = ExecuteQuery(token, xElementQueryID.Value, sModuleID, xDoc.ToString(), "WEB");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -561,7 +561,7 @@ namespace inPICountService {
                 }
 
                 var rt = GetSystemConstants(token, "PRemail_from");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -569,7 +569,7 @@ namespace inPICountService {
                 string mailFrom = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString();
 
                 rt = GetSystemConstants(token, "PRemail_password");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -577,7 +577,7 @@ namespace inPICountService {
                 string password = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString();
 
                 rt = GetSystemConstants(token, "PRemail_SMTPHost");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -585,7 +585,7 @@ namespace inPICountService {
                 string host = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString();
 
                 rt = GetSystemConstants(token, "PRemail_Port");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -593,7 +593,7 @@ namespace inPICountService {
                 string port = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString();
 
                 rt = GetSystemConstants(token, "PRemail_TimeOut");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -601,7 +601,7 @@ namespace inPICountService {
                 string timeOut = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString();
 
                 rt = GetSystemConstants(token, "PRemail_EnableSSL");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -609,7 +609,7 @@ namespace inPICountService {
                 bool enableSSL = (rt.retData as DataTable).Rows[0]["ValueStr1"].ToString() == "Y";
 
                 rt = GetSystemConstants(token, "PRemail_UseDefCred");
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -658,7 +658,7 @@ namespace inPICountService {
                 }
                 var rt = ExecuteQuery(token, "HR_191", "SM", "<NewDataSet><BusinessObject><FieldName>DocumentFileNo</FieldName><Value>" + SecurityElement.Escape(documentFileNo) + "</Value></BusinessObject></NewDataSet>");
                 
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -693,7 +693,7 @@ namespace inPICountService {
                 }
                 var rt = ExecuteQuery(token, "Web_employeeDoc", "HR", "<NewDataSet><BusinessObject><FieldName>EmpDocID</FieldName><Value>" + SecurityElement.Escape(empDocID) + "</Value><FieldName>EmpCode</FieldName><Value>" + SecurityElement.Escape(empCode) + "</Value></BusinessObject></NewDataSet>");
 
-                if (rt.retType != 0)
+                if (rt.retType != ResultType.Success)
                 {
                     SendResult(rt);
                     return;
@@ -725,7 +725,7 @@ namespace inPICountService {
                 CSysUserDC cSysUserDC = new CSysUserDC();
                 CConnInfo pConn = new CConnInfo();
                 CResult rt = cSysUserDC.EncryptPass(pConn, loginPassNew);
-                if (rt.retType == 0)
+                if (rt.retType == ResultType.Success)
                     loginPassNewStr = rt.retData.ToString();
                 else
                 {

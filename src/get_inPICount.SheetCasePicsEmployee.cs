@@ -67,7 +67,7 @@ namespace inPICountService
                     // dropped as well.
                     xDoc.Descendants().Where(e => e.IsEmpty).Remove();
                     CResult result = ExecuteQuery(token, "IS_025", "SM", xDoc.ToString(), "");
-                    if (result.retType != 0)
+                    if (result.retType != ResultType.Success)
                     {
                         SendResult(result);
                         return;
@@ -136,7 +136,7 @@ namespace inPICountService
                                        "<NewDataSet><BusinessObject>" +
                                        "<FieldName>ContractNo</FieldName><Value>" + System.Security.SecurityElement.Escape(_ContractNo) + "</Value>" +
                                        "</BusinessObject></NewDataSet>", "");
-                                if (_result.retType == 0)
+                                if (_result.retType == ResultType.Success)
                                 {
                                     // Only the first row is read; an empty result throws and is
                                     // reported by the outer catch. Every category maps to the same
@@ -204,19 +204,19 @@ namespace inPICountService
                 DataSet ds = new DataSet();
                 DataTable dt;
                 CResult result = GetQueryDetail(token, "IS_043");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 // The view is sorted first so that the copied column definitions keep VisibleIndex
                 // order.
                 dt = (result.retData as DataSet).Tables[0]; dt.DefaultView.Sort = "VisibleIndex ASC";
                 ds.Tables.Add(dt.DefaultView.ToTable("smQueryDetail"));
 
                 result = ExecuteQuery(token, "IS_020", "SM", "<NewDataSet/>", "");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 dt = (result.retData as DataSet).Tables[0].DefaultView.ToTable("Product", false, "ProductID", "ProductName");
                 ds.Tables.Add(dt);
 
                 result = GetSystemConstants(token, "isContract_Status");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 // Only three status keys are offered in the list filter. CopyToDataTable throws if
                 // none of them exist.
                 dt = (result.retData as DataTable).Select("ConstKey IN ('H','C','V')").CopyToDataTable().DefaultView.ToTable("isContractSheet_Status", false, "ConstKey", "ValueStr1");
@@ -257,7 +257,7 @@ namespace inPICountService
                 }
                 xDoc.Descendants().Where(e => e.IsEmpty).Remove();
                 CResult result = ExecuteQuery(token, "IS_043", "SM", xDoc.ToString(), "IS00027");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 SendData((result.retData as DataSet).Tables[0].DefaultView.ToTable("isContract"));
             }
             catch (Exception ex) { SendError(int.MaxValue, ex.Message); }
@@ -379,7 +379,7 @@ namespace inPICountService
                 }
 
                 result = ExecuteQuery(token, "uspis_SEL_isGZDType", "SM", "<NewDataSet/>", "");
-                if (result.retType != 0) { SendResult(result); return false; }
+                if (result.retType != ResultType.Success) { SendResult(result); return false; }
                 dt = (result.retData as DataSet).Tables[1].DefaultView.ToTable("isSetup", false, "GZInsurance");
                 // The extra fields are required only when the product matches the configured
                 // GZInsurance product. If that setup table has no rows, the check is skipped.
@@ -668,7 +668,7 @@ namespace inPICountService
         private string GetCasePicsPath(string token)
         {
             CResult result = ExecuteQuery(token, "IS_135", "IN", "<NewDataSet/>", "");
-            if (result.retType != 0)
+            if (result.retType != ResultType.Success)
             {
                 SendResult(result);
                 return "";
@@ -739,22 +739,22 @@ namespace inPICountService
                 DataSet ds = new DataSet();
                 DataTable dt;
                 CResult result = CheckPermissions(token);
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 // The permission tables are sent first, in the same response as the lookup lists.
                 ds.Tables.AddRange(result.retData as DataTable[]);
 
                 result = ExecuteQuery(token, "HR_027", "SM", "<NewDataSet/>", "WEB");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 dt = (result.retData as DataSet).Tables[0].DefaultView.ToTable("Department", false, "DepartmentID", "Descr");
                 ds.Tables.Add(dt);
 
                 result = ExecuteQuery(token, "HR_002", "SM", "<NewDataSet/>", "WEB");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 dt = (result.retData as DataSet).Tables[0].DefaultView.ToTable("PosType", false, "PosTypeID", "Descr");
                 ds.Tables.Add(dt);
 
                 result = GetSystemConstants(token, "hrEmp_Status");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 ds.Tables.Add(result.retData as DataTable);
                 SendData(ds);
             }
@@ -769,14 +769,14 @@ namespace inPICountService
             {
                 DataSet ds = new DataSet();
                 CResult result = CheckPermissions(token);
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
                 ds.Tables.AddRange(result.retData as DataTable[]);
 
                 result = ExecuteQuery(token, "Web_EmpProfile", "SM",
                     "<NewDataSet><BusinessObject>" +
                     "<EmpCode>" + System.Security.SecurityElement.Escape(EmpCode) + "</EmpCode>" +
                     "</BusinessObject></NewDataSet>", "");
-                if (result.retType != 0) { SendResult(result); return; }
+                if (result.retType != ResultType.Success) { SendResult(result); return; }
 
                 DataSet profile = result.retData as DataSet;
                 // Six result tables are expected in a fixed order, which the names assigned below

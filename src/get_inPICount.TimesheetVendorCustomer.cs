@@ -84,7 +84,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteStoredProc(token, "uspts_GET_tsTimeSummaryMonth_MobileService", "SM", data, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -175,7 +175,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteStoredProc(token, "uspts_GET_tsTimeSummaryMonth_MobileService_RTM", "SM", data, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -288,7 +288,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteQuery(token, "uspws_SEL_InvtBalance_WebService", "IN", data, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -598,7 +598,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteStoredProc(token, "HR_AcceptFinger", "SM", xml2, "WEB");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -632,7 +632,7 @@ namespace inPICountService
                     string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetDate>" + XmlText(pSheetdate) + "</SheetDate><RegDate>" + XmlText(pLast) + "</RegDate></EmpAcceptFinger></NewDataSet>";
                     CResult wResult1 = ExecuteQuery(token, "uspis_GET_hrEmpAcceptFinger", "SM", xml, "");
                   
-                    if (wResult1.retType != 0)
+                    if (wResult1.retType != ResultType.Success)
                     {
                         SendResult(wResult1);
                         return;
@@ -685,7 +685,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerAllow", "SM", fingerXml, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -731,7 +731,7 @@ namespace inPICountService
                     string xml = "<NewDataSet><EmpAcceptFinger><EmpCode>" + XmlText(pEmpCode) + "</EmpCode><SheetDate>" + XmlText(pSheetdate) + "</SheetDate><RegDate>" + XmlText(pLast) + "</RegDate></EmpAcceptFinger></NewDataSet>";
                     CResult wResult1 = ExecuteQuery(token, "uspis_GET_hrEmpAcceptFinger", "SM", xml, "");
 
-                    if (wResult1.retType != 0)
+                    if (wResult1.retType != ResultType.Success)
                     {
                         SendResult(wResult1);
                         return;
@@ -771,7 +771,7 @@ namespace inPICountService
 
                     CResult wResult = ExecuteStoredProc(token, "usphr_Modify_FingerDeny", "SM", fingerXml, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -802,7 +802,7 @@ namespace inPICountService
                     string query = "<NewDataSet><Table><UserID>" + XmlText(pName) + "</UserID></Table></NewDataSet>";
                     CResult wResult = ExecuteQuery(token, "HR_AcceptFinger_History", "SM", query, "");
 
-                    if (wResult.retType != 0)
+                    if (wResult.retType != ResultType.Success)
                     {
                         SendResult(wResult);
                         return;
@@ -838,7 +838,7 @@ namespace inPICountService
 
                 CResult wResult = ExecuteQuery(token, "uspar_GET_ContractCustomer", "SM", data,"");
 
-                if (wResult.retType != 0)
+                if (wResult.retType != ResultType.Success)
                 {
                     SendResult(wResult);
                     return;
@@ -913,7 +913,7 @@ namespace inPICountService
 
                 CResult wResult = ExecuteQuery(token, "IS_160", "SM", data, "");
 
-                if (wResult.retType != 0)
+                if (wResult.retType != ResultType.Success)
                 {
                     SendResult(wResult);
                     return;
@@ -949,7 +949,7 @@ namespace inPICountService
 
                 CResult wResult = ExecuteQuery(token, "IS_161", "SM", data, "");
 
-                if (wResult.retType != 0)
+                if (wResult.retType != ResultType.Success)
                 {
                     SendResult(wResult);
                     return;

@@ -94,7 +94,7 @@ namespace inPICountService
                 //get user screen list
                 CResult result = this.ExecuteStoredProc(token, "uspsm_SEL_smMaiMenu_Web", "SM", "<NewDataSet><User><UserID>" + globals.LoggedSysuser.UserID + "</UserID></User></NewDataSet>", "");
 
-                if (result.retType != 0)
+                if (result.retType != ResultType.Success)
                 {
                     SendResult(result);
                     return;
